@@ -1,0 +1,10 @@
+using GoogleMobileAds.Common;
+using System;
+
+namespace GoogleMobileAds.Api
+{
+	public class AdFailedToLoadEventArgs : EventArgs
+	{
+		public string Message { get; set; }
+	}
+}

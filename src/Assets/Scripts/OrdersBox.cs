@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OrdersBox : MonoBehaviour, IInteractable
+{
+    [SerializeField] Orders orders;
+
+    public void Interact()
+    {
+        orders.BoxTapped();
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ImageColLerp : MonoBehaviour
+{
+    Image text;
+
+    public Color lerpColor = Color.white;
+    public Color lerpColor2 = new Color(0.9f, 0.1f, 0.2f, 1);
+    public float time = 1;
+
+    private void Awake()
+    {
+        text = GetComponent<Image>();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        Color lerpedColor = Color.Lerp(lerpColor2, lerpColor, Mathf.PingPong(Time.time, time));
+
+        text.color = lerpedColor;
+    }
+}

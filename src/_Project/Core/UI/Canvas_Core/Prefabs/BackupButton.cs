@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BackupButton : MonoBehaviour
+{
+	[SerializeField] Button button;
+
+	public void Press()
+    {
+		button.onClick.Invoke();
+    }
+}
