@@ -132,7 +132,7 @@ namespace Lorlara
             }
         }
 
-        public void MoveToTarget(Vector3 newTarget, float newTimeToMove, bool allowInterruption)
+        public void MoveToTarget(Vector3 newTarget, float newTimeToMove, bool allowInterruption = false)
         {
             StopMovingToTarget();
             startingPos = transform.position;

@@ -669,7 +669,7 @@ namespace Lorlara
             SaveGame();
         }
 
-        public void AddWool(WoolType woolType, int amount)
+        public void AddWool(WoolType woolType, int amount = 2)
         {
             switch (woolType)
             {
@@ -946,7 +946,7 @@ namespace Lorlara
         #region Miscellaneous, Kinda.
 
 
-        public void CompletePurchase(string itemName, int price, int tip)
+        public void CompletePurchase(string itemName, int price, int tip = 0)
         {
         }
 

@@ -48,7 +48,7 @@ namespace Lorlara.UI
         /// <param name="outLineSize">How much the outline distances itself
         /// from the message.</param>
         public void CreateInstance(Vector3 startPos, float decayTime, string message,
-            Vector3 direction, float distance, Color textColour, float textSize, bool addOutline, Color outlineColor, float outLineSize)
+            Vector3 direction, float distance, Color textColour, float textSize, bool addOutline = false, Color outlineColor = default, float outLineSize = 0)
         {
             GameManager.Instance.StartCoroutine(StartPopUp(startPos, decayTime, message, direction, distance, textColour, textSize, addOutline, outlineColor, outLineSize));
         }

@@ -48,7 +48,7 @@ namespace Lorlara.FX {
             }
         }
 
-        public static T CallFX<T>(FXID requestedFxId, Vector3 position, Transform parent = null) where T : FXAnim {
+        public static T CallFX<T>(FXID requestedFxId, Vector3 position = default, Transform parent = null) where T : FXAnim {
             var anim = instance.InternalCallFX<T>(requestedFxId, position, parent);
 
             if (anim.GetType() != typeof(T)) {

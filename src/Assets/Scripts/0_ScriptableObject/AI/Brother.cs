@@ -58,9 +58,9 @@ public class BrotherData
 	}
 
 	[SerializeField]
-	private float cost;
+	private long cost;
 
-	public float Cost
+	public long Cost
 	{
 		get { return cost; }
 		set { cost = value; }

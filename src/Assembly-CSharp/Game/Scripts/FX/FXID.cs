@@ -1,0 +1,11 @@
+namespace Lorlara.FX
+{
+    public enum FXID
+    {
+        Tap,
+        Pointer,
+        FlyFromTo,
+        SmallStarBurst,
+        CashOut
+    }
+}

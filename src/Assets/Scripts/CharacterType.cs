@@ -1,0 +1,12 @@
+namespace Lorlara
+{
+    public enum CharacterType
+    {
+        Granddad,
+        Dad,
+        Grandma,
+        MC,
+        Mum,
+        Brother
+    }
+}

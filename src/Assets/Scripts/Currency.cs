@@ -1,0 +1,8 @@
+namespace Lorlara
+{
+    public enum Currency
+    {
+        Coins,
+        Buttons
+    }
+}

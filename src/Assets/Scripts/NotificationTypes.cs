@@ -1,0 +1,9 @@
+namespace Lorlara
+{
+    public enum NotificationTypes
+    {
+        Comeback,
+        Order,
+        Expire
+    }
+}

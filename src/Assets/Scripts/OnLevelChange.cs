@@ -1,0 +1,4 @@
+namespace Lorlara
+{
+    public delegate void OnLevelChange();
+}

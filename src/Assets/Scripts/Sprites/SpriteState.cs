@@ -1,0 +1,9 @@
+namespace Lorlara.Sprites
+{
+    public enum SpriteState
+    {
+        Normal,
+        Default,
+        InUse
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lorlara.Sprites
+{
+    public enum SpriteType
+    {
+        SpinningWall
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lorlara
+{
+    public enum WoolType
+    {
+        Wool,
+        FineWool,
+        SuperFineWool,
+        Silk
+    }
+}

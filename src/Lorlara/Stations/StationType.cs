@@ -1,0 +1,14 @@
+namespace Lorlara
+{
+    public enum StationType
+    {
+        None,
+        Research,
+        Spin,
+        Dye,
+        Knit,
+        QA,
+        Prepare,
+        Sell
+    }
+}

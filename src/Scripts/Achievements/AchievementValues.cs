@@ -1,0 +1,10 @@
+namespace Lorlara
+{
+    public enum AchievementValues
+    {
+        Taps,
+        ItemsSold,
+        TotalLevel,
+        OrderShipped
+    }
+}

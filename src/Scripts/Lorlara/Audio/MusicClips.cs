@@ -1,0 +1,7 @@
+namespace Lorlara
+{
+    public enum MusicClips
+    {
+        Main
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for Unity's UI Canvas.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+        public Camera worldCamera;
+        public bool pixelPerfect;
+    }
+}

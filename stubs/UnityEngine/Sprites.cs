@@ -1,0 +1,7 @@
+// Stands in for the UnityEngine.Sprites namespace (nothing in it is used).
+namespace UnityEngine.Sprites
+{
+    internal class Placeholder
+    {
+    }
+}
