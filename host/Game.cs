@@ -18,7 +18,7 @@ namespace SheepShop
         public string StartOutput { get; private set; }
         bool stopped;
 
-        public static Game Start(string saveFolder)
+        public static Game Start(string saveFolder, Action beforeLoad = null)
         {
             var game = new Game();
             game.StartOutput = Capture(() =>
@@ -28,7 +28,6 @@ namespace SheepShop
                 ResetStatics();
                 Directory.CreateDirectory(saveFolder);
                 Engine.PersistentDataPath = saveFolder;
-                if (!Directory.Exists(Engine.ResourcesFolder)) Engine.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
                 Engine.RegisterScene(0, "TitleScreen", () =>
                 {
                     var go = new GameObject("TitleScreen");
@@ -36,6 +35,7 @@ namespace SheepShop
                     go.AddComponent<Lorlara.Title.TitleScreen>();
                 });
                 Engine.RegisterScene(1, "Game", GameScene.Build);
+                beforeLoad?.Invoke();
                 Engine.LoadScene(0);
                 Settle();
             });
@@ -63,7 +63,7 @@ namespace SheepShop
                 }
             }
             foreach (var (f, v) in initial)
-                if (f.IsInitOnly) { (v as IList)?.Clear(); (v as IDictionary)?.Clear(); }
+                if (f.IsInitOnly) { if (!(v is Array)) (v as IList)?.Clear(); (v as IDictionary)?.Clear(); }
                 else f.SetValue(null, v is ICollection && v.GetType().GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(v.GetType()) : v);
         }
 
@@ -73,16 +73,20 @@ namespace SheepShop
             var sw = new StringWriter();
             Console.SetOut(sw);
             try { action(); }
-            catch (Exception e) { Console.WriteLine("Error: " + e); }
+            catch (Exception e) { Console.WriteLine("Error: " + e.Message); }
             finally { Console.SetOut(old); }
             return sw.ToString();
         }
 
-        public string Run(string commandLine) => Capture(() => Execute(commandLine.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)));
+        public string Run(string commandLine) => Capture(() =>
+        {
+            Execute(commandLine.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            if (Engine.QuitRequested) Console.WriteLine("The game has quit.");
+        });
 
         public void Stop()
         {
-            if (stopped) return;
+            if (stopped || Engine.QuitRequested) return;
             stopped = true;
             Engine.SendApplicationPause(true);
             Engine.Frame();
@@ -155,7 +159,6 @@ namespace SheepShop
         {
             Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
             p.z = 0;
-            var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(p), Vector3.forward); Console.WriteLine("DEBUG spot " + Active("MumSpot")?.transform.position.x + " mum " + Active("Mum").transform.position.x + " wk " + Active("Mum").GetComponent<Worker>().enabled + " st " + Active("ResearchStation").transform.position.x + " " + Active("ResearchStation").GetComponent<Station>().GetWorker()?.name);Console.WriteLine("DEBUG hit " + (hit ? hit.collider.name : "none") + " at " + p.x + "," + p.y + " paused=" + GameManager.Instance.Paused + " deco=" + DecorationManager.DecorationMode);
             Engine.SetTouches(T(0, TouchPhase.Began, p, Vector3.zero));
             Engine.SetMouse(p, true);
             Engine.Frame();

@@ -74,7 +74,7 @@ namespace SheepShop
             }
         }
 
-        // Gives each still-empty serialized Text/Image/Button/GameObject/Transform/Sprite field of c a child (or a sprite) named after it.
+        // Gives each still-empty serialized Text/Image/Button/GameObject/Transform field of c a child named after it.
         static void Auto(Component c, GameObject parent = null)
         {
             parent = parent ?? c.gameObject;
@@ -85,7 +85,7 @@ namespace SheepShop
                     if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
                     object v = ft == typeof(Text) ? Txt(f.Name, parent) : ft == typeof(Image) ? Img(f.Name, parent)
                         : ft == typeof(Button) ? Btn(f.Name, parent) : ft == typeof(GameObject) ? U(f.Name, parent)
-                        : ft == typeof(Transform) ? U(f.Name, parent).transform : ft == typeof(Sprite) ? Spr(f.Name) : null;
+                        : ft == typeof(Transform) ? U(f.Name, parent).transform : null;
                     if (v != null) f.SetValue(c, v);
                 }
         }
@@ -169,7 +169,7 @@ namespace SheepShop
                 Img("SlotItem", b.gameObject, false);
                 var q = Add<Lorlara.Queue>(b.gameObject);
                 S(q, "queueNumber", i, "userInterface", ui, "currency", i < 3 ? Currency.Coins : Currency.Buttons, "cost", cost,
-                    "deleteIcon", Img("SlotRemove", b.gameObject), "unlockedIcon", Spr("QueueUnlocked"), "lockedIcon", Spr("QueueLocked"));
+                    "deleteIcon", Img("SlotRemove", b.gameObject));
                 q.deleteIcon.enabled = false;
                 return q;
             }).ToArray();
@@ -188,10 +188,6 @@ namespace SheepShop
             Txt("BoostActiveText", boostOn, "2X COINS ACTIVE!");
 
             var fade = Img("Fade", canvas, false);
-            var sellNote = U("SellNotification", canvas, false);
-            Txt("SellText", sellNote);
-            var share = Btn("Share", sellNote);
-            Set(gm, "sellShareButton", share);
 
             // Designer
             var des = U("Designer", canvas, false);
@@ -205,7 +201,8 @@ namespace SheepShop
             Img("RangeBorder", rangeBtn.gameObject);
             var card = U("Design", prefabs);
             var dui = Add<DesignUI>(card);
-            S(dui, "button", Btn("Make", card), "showButton", Btn("Info", card), "woolIcons", wn.Select(Spr).ToArray(), "coinIcon", Spr("Coin"));
+            var locked = U("Locked", card);
+            S(dui, "lockedOverlay", locked, "lockedText", Txt("LockedText", locked), "button", Btn("Make", card), "showButton", Btn("Info", card), "woolIcons", wn.Select(Spr).ToArray());
             Auto(dui);
             S(designer, "scrollRect", scroll, "designRangeContent", U("DesignPage", prefabs), "rangeButtonUI", rangeBtn,
                 "designRangeButtonParent", ranges.transform, "designUi", card, "designRangeConentParent", pages.transform, "uiManager", ui,
@@ -421,7 +418,7 @@ namespace SheepShop
                     decorations = decs.dataArray.Where(d => d.Position == i).Select(d => new DecorationManager.Decoration { id = d.Item, worldObject = Find($"Decor{i}_{d.Item}") }).ToList()
                 };
             }).ToList();
-            S(dm, "spritesToDarken", new SpriteRenderer[0], "darkColor", Color.gray, "decorationData", decs, "decorationLocationData", Asset<DecorationLocations>("DecorationLocations"),
+            S(dm, "darkColor", Color.gray, "decorationData", decs, "decorationLocationData", Asset<DecorationLocations>("DecorationLocations"),
                 "decorationLocations", locs, "decorationModeObjects", mode, "decorationLocationIcons", icons, "decorationSelectorPanel", panel,
                 "uiToHide", new[] { hud }, "decorationUI", decoCard, "decorationUIHolder", list, "decorationButton", decoBtn,
                 "coinText", Txt("DecorCoins", mode), "buttonText", Txt("DecorButtons", mode));
@@ -495,19 +492,15 @@ namespace SheepShop
             namer.owners.AddRange(Workers.Concat(new[] { "Sheep1", "Sheep2", "Sheep3", "Sheep4" }).Select(n => Find(n).transform));
             Set(gm, "rewardPopup", drGo);
             Set(gm, "queue", slots);
-            foreach (var n in new[] { "finishedJobHudIcon", "cantContinueHudIcon", "researchHudIcon", "lockedIcon", "spinHudIcon", "dyeHudIcon", "knitHudIcon", "sellHudIcon",
-                "genericWorkHudIocn", "sackOfWall", "boxOfClothes", "clothesToDye", "woolIcon", "fineWoolIcon", "superFineWoolIcon", "silkIcon" })
-                Set(gm, n, Spr(n));
             S(ui, "coins", Txt("Coins", coinBar.gameObject), "coinsWindow", coinBar, "buttonsWindow", buttonBar,
                 "coinsWindowScaleCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)),
                 "buttons", Txt("Buttons", buttonBar), "wool", woolText[0], "fineWool", woolText[1], "superFineWool", woolText[2], "silk", woolText[3],
-                "fade", fade, "designer", des, "characters", ch, "sellNotification", sellNote, "sellShareButton", share, "productionQueue", queBar,
-                "sheepPage", sheepPage, "productionQueueIcon", queBar, "shop", shopGo, "buttonWindow", buttonWin, "optionsWindow", optGo,
-                "achivementsWindow", am, "xpLevel", Txt("Level", xpBar), "xpXp", Txt("Xp", xpBar), "xpFill", Img("XpFill", xpBar), "levelIcon", Spr("LevelIcon"),
-                "queueIcons", new Button[0], "queuePurchaseWindow", slotWin, "queueButtonPurchaseButton", slotButtons, "queueCoinPurchaseButton", slotCoins,
+                "fade", fade, "designer", des, "characters", ch, "sheepPage", sheepPage, "shop", shopGo, "buttonWindow", buttonWin, "optionsWindow", optGo,
+                "achivementsWindow", am, "xpLevel", Txt("Level", xpBar), "xpXp", Txt("Xp", xpBar), "xpFill", Img("XpFill", xpBar),
+                "queuePurchaseWindow", slotWin, "queueButtonPurchaseButton", slotButtons, "queueCoinPurchaseButton", slotCoins,
                 "queueButtonPurchaseText", Txt("SlotButtonsCost", slotButtons.gameObject), "queueCoinPurchaseText", Txt("SlotCoinsCost", slotCoins.gameObject),
                 "doubleCoinWindow", dcWin, "packs", ph, "inventory", inv, "characterExit", closeCh, "charTab", ct,
-                "woolIconAnim1", anim[0], "woolIconAnim2", anim[1], "woolIconAnim3", anim[2], "woolIconAnim4", anim[3], "designerScrollRect", scroll,
+                "woolIconAnim1", anim[0], "woolIconAnim2", anim[1], "woolIconAnim3", anim[2], "woolIconAnim4", anim[3],
                 "xpBar", xpBar, "coinBar", coinBar, "buttonBar", buttonBar, "queBar", queBar, "optionsButton", optBtn, "designButton", designBtn,
                 "characterButton", charBtn, "sheepButton", sheepBtn, "shopButton", shopBtn, "buttonButton", Btn("GetButtons", buttonBar, ui.OpenButtonWindow),
                 "woolIcons", woolIcons, "woolIcon", wool[0], "fineWoolIcon", wool[1], "superFineWoolIcon", wool[2], "silkIcon", wool[3],

@@ -1,5 +1,5 @@
 // World side of scene 1 (the UI helper Find()s these by name):
-//   Camera "MainCamera" (Camera, TapInput, CameraMovement, PinchAndZoom, CameraBoundaries), "Bounds",
+//   Camera "MainCamera" (Camera, TapInput, CameraMovement, PinchAndZoom, CameraBoundaries), "Bounds", "Music",
 //   "GameManager" (GameManager + TimeSimulation + SheepManager + CustomerManagment + SpriteManager), "Audio", "FX",
 //   stations "ResearchStation" "SpinStation" "DyeStation" "KnitStation" "QAStation" "SellStation" (tap these, or their worker),
 //   workers "Mum" "Grandpa" "Dad" "Grandma" "MC" "Brother", each with children "<Name>Bar" (TaskProgressBar; its level
@@ -63,9 +63,16 @@ namespace SheepShop
             return a;
         }
 
+        static GameObject R(string name, GameObject parent, bool active = true)
+        {
+            var go = Obj(name, parent, active);
+            Add<RectTransform>(go);
+            return go;
+        }
+
         static T Ui<T>(string name, GameObject parent, string text = null) where T : Component
         {
-            var go = Obj(name, parent);
+            var go = R(name, parent);
             if (typeof(T) == typeof(Button)) Add<Image>(go);
             var c = Add<T>(go);
             if (c is Text t) t.text = text ?? "";
@@ -74,25 +81,26 @@ namespace SheepShop
 
         static TaskProgressBar Bar(string name, GameObject parent)
         {
-            var go = At(name + "Bar", parent, 0, 1.5f);
+            var go = R(name + "Bar", parent);
+            go.transform.localPosition = new Vector3(0, 1.5f, 0);
             Add<Canvas>(go);
             var bar = Add<TaskProgressBar>(go);
-            var barGo = Obj(name + "Progress", go);
+            var barGo = R(name + "Progress", go);
             Set(bar, "bar", barGo);
             Set(bar, "fill", Ui<Image>(name + "Fill", barGo));
             Set(bar, "progressBarText", Ui<Text>(name + "ProgressText", barGo));
-            var levelRoot = Obj(name + "LevelRoot", go);
+            var levelRoot = R(name + "LevelRoot", go);
             Set(bar, "levelRoot", levelRoot);
             var level = Ui<Button>(name + "Level", levelRoot);
             level.gameObject.tag = "LevelIcon";
             Set(bar, "levelIconButton", level);
             bar.levelDisplay = Ui<Text>(name + "LevelText", level.gameObject, "1");
             bar.arrow = Ui<Image>(name + "LevelArrow", level.gameObject);
-            var skipRoot = Obj(name + "SkipRoot", go);
+            var skipRoot = R(name + "SkipRoot", go);
             Set(bar, "skipRoot", skipRoot);
             var skips = Ui<Button>(name + "Skip", skipRoot);
             Set(bar, "displaySkipOptionsButton", skips);
-            var options = Obj(name + "SkipOptions", skipRoot, false);
+            var options = R(name + "SkipOptions", skipRoot, false);
             Set(Add<Lorlara.Toggle>(skips.gameObject), "target", options);
             var ad = Ui<Button>(name + "SkipAd", options);
             Set(bar, "skipWithAdButton", ad);
@@ -105,7 +113,8 @@ namespace SheepShop
 
         static SpeechBubble Bubble(string name, GameObject parent)
         {
-            var go = At(name + "Bubble", parent, 0, 2.5f);
+            var go = R(name + "Bubble", parent);
+            go.transform.localPosition = new Vector3(0, 2.5f, 0);
             var b = Add<SpeechBubble>(go);
             Set(b, "bubble", Add<Image>(go));
             var speech = Ui<Image>(name + "Speech", go);
@@ -148,6 +157,10 @@ namespace SheepShop
             foreach (FxClips c in System.Enum.GetValues(typeof(FxClips)))
                 if (c != FxClips.MAX) am.audioFx.Add(new FxInfo(c, new[] { Resources.Load<AudioClip>(c.ToString()) }));
 
+            var music = Obj("Music");
+            Add<AudioSource>(music);
+            Set(Add<NewMusicManager>(music), "musicClips", new[] { Resources.Load<AudioClip>("Music1"), Resources.Load<AudioClip>("Music2") });
+
             BuildFx();
             BuildStations();
             BuildSheep();
@@ -159,7 +172,7 @@ namespace SheepShop
         {
             var fx = Obj("FX");
             var pools = new System.Collections.Generic.List<FXPooling.PoolMetaData>();
-            void Pool(FXID id, FXAnim anim) => pools.Add(new FXPooling.PoolMetaData { fxId = id, fxAnim = anim, poolSize = 4 });
+            void Pool(FXID id, FXAnim anim) => pools.Add(new FXPooling.PoolMetaData { fxId = id, fxAnim = anim, poolSize = 8 });
             foreach (var id in new[] { FXID.Tap, FXID.SmallStarBurst })
             {
                 var p = Prefab("Fx" + id);
@@ -256,7 +269,7 @@ namespace SheepShop
             var cm = Find("GameManager").GetComponent<CustomerManagment>();
             Set(cm, "customer", Rend(At("Customer", null, 7.5f, -3.5f)).transform);
             Set(cm, "exitPoint", At("ShopDoor", null, 10, -5).transform);
-            var away = Obj("AwayPopup", null, false);
+            var away = R("AwayPopup", null, false);
             Add<Canvas>(away);
             var ts = Find("GameManager").GetComponent<TimeSimulation>();
             Set(ts, "awayPopup", away);

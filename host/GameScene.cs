@@ -22,7 +22,12 @@ namespace SheepShop
         internal static GameObject Obj(string name, GameObject parent = null, bool active = true)
         {
             var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent.transform);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent.transform);
+                go.transform.localPosition = Vector3.zero;
+                go.transform.localScale = new Vector3(1, 1, 1);
+            }
             go.SetActive(active);
             built.Add(go);
             return go;
@@ -47,6 +52,7 @@ namespace SheepShop
             if (value != null && !f.FieldType.IsInstanceOfType(value))
             {
                 if (value is GameObject g && typeof(Component).IsAssignableFrom(f.FieldType)) value = g.GetComponents<Component>().FirstOrDefault(f.FieldType.IsInstanceOfType);
+                else if (value is Component c && f.FieldType == typeof(GameObject)) value = c.gameObject;
                 else if (f.FieldType.IsEnum) value = Enum.ToObject(f.FieldType, value);
                 else value = Convert.ChangeType(value, f.FieldType);
             }

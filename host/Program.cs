@@ -19,7 +19,7 @@ namespace SheepShop
             while ((line = Console.ReadLine()) != null)
             {
                 Console.Write(game.Run(line));
-                if (line.Trim() == "quit") return;
+                if (line.Trim() == "quit" || UnityEngine.StandIn.Engine.QuitRequested) return;
             }
             game.Stop();
         }

@@ -23,7 +23,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string version => "1.0";
+        public static string version => "1.8.0";
         public static string persistentDataPath => Engine.PersistentDataPath;
 
         public static void Quit() => Engine.QuitRequested = true;

@@ -626,6 +626,8 @@ namespace Lorlara
 
         public void AddXp(int amount)
         {
+            xp += amount;
+            userInterface.SetXp(xp);
         }
 
         public void AddCoins(long amount, bool allowx2 = true, bool updateUI = true)
@@ -1146,8 +1148,9 @@ namespace Lorlara
         private void RefreshNotificationLoop()
         {
             if (tapPowerNoteLoop != null) StopCoroutine(tapPowerNoteLoop);
-            tapPowerWait = new WaitUntil(() => HasCoins(GetNextTapBoost()) && HasUnlockedNextTapBoost());
-            tapPowerStopWait = new WaitUntil(() => !HasCoins(GetNextTapBoost()) || !HasUnlockedNextTapBoost());
+            tapPowerWait = new WaitUntil(() => HasCoins(CostOfNextTapPower()) && HasUnlockedNextTapBoost());
+            tapPowerStopWait = new WaitUntil(() => !HasCoins(CostOfNextTapPower()) || !HasUnlockedNextTapBoost());
+            tapPowerNoteLoop = StartCoroutine(TapPowerNotification());
         }
         IEnumerator TapPowerNotification()
         {
