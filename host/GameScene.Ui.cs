@@ -318,7 +318,7 @@ namespace SheepShop
             Pack P(string n, int b, long c, int k) => new Pack { packName = n, buttons = b, coins = c, chocolateBars = k, coffee = k, bananas = k };
             S(ph, "packs", new[] { P("LIMITED PACK", 100, 10000, 3), P("STARTER PACK", 50, 2000, 1), P("BRONZE PACK", 150, 20000, 2), P("SILVER PACK", 400, 100000, 4), P("GOLD PACK", 1000, 500000, 8) },
                 "ui", ui, "iap", iap, "characterTab", ct, "packsList", packs, "packWindow", packWin, "packListHolder", packs.transform,
-                "timedPackCountdown", Txt("PackTimer", packs.transform.GetChild(0).gameObject), "button", Btn("BuyPack", packWin, ph.BuyPack));
+                "timedPackCountdown", Txt("PackTimer", packWin), "button", Btn("BuyPack", packWin, ph.BuyPack));
             Auto(ph, packWin);
 
             // Sheep page, button window, queue purchase, double coins
