@@ -103,9 +103,10 @@ namespace SheepShop.Tests
             Assert.Equal(2, SheepManager.instance.GetSheepLevel(WoolType.Wool));
             Assert.Equal(0, SheepManager.instance.GetSheepLevel(WoolType.FineWool));
             Assert.Equal(5110, Gm.Coins);
+            Assert.Contains("FineSheep is not interactable", Run(game, "click CloseShop", "wait 1", "click SheepButton", "click FineSheep", "click CloseSheepPage", "wait 1"));
 
             Designer.instance.GetDesign("de_fineeunderwear").Unlock();
-            string page = Run(game, "click CloseShop", "wait 1", "click ShopButton", "click SheepTab", "click BuyFineSheep", "show ShopSheep");
+            string page = Run(game, "click ShopButton", "click SheepTab", "click BuyFineSheep", "show ShopSheep");
             Assert.Equal(1, SheepManager.instance.GetSheepLevel(WoolType.FineWool));
             Assert.Equal(110, Gm.Coins);
             Assert.Contains("1 > 2", page);

@@ -9,6 +9,7 @@ namespace Lorlara
         public static SheepManager instance;
 
         private static readonly string[] sheepTitles = { "WOOL SHEEP", "FINE WOOL SHEEP", "SUPER FINE SHEEP", "SILK SHEEP" };
+        private static readonly string[] sheepDesigns = { "de_woolsocks", "de_fineeunderwear", "de_sfunderwear", "de_yfront" };
 
         [SerializeField] private Sheep[] sheep;
         [SerializeField] private InventoryUI[] sheepCards;
@@ -100,8 +101,11 @@ namespace Lorlara
                 }
                 card.SetCurrencyIconState(canLevelUp);
 
+                bool unlocked = GameManager.Instance.GetUserInterface().GetDesigner().IsUnlocked(sheepDesigns[i]);
+                card.ChangLockState(unlocked);
+
                 Button button = card.GetComponent<Button>();
-                button.interactable = CanAffordNextLevel(woolType);
+                button.interactable = unlocked && CanAffordNextLevel(woolType);
                 button.onClick.RemoveAllListeners();
                 int sheepId = i;
                 button.onClick.AddListener(delegate
