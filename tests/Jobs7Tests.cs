@@ -1,0 +1,188 @@
+using System.Linq;
+using Lorlara;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace SheepShop.Tests
+{
+    public class Jobs7Tests
+    {
+        static GameManager Gm => GameManager.Instance;
+        static Design Socks => Designer.instance.GetDesign("de_woolsocks");
+
+        static string Taps(Game game, string name, int n) =>
+            string.Concat(Enumerable.Range(0, n).Select(_ => game.Run("tap " + name)));
+
+        static string Research(Game game) =>
+            game.Run("click DesignerButton") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner") + Taps(game, "Mum", 10) + game.Run("wait 2");
+
+        // One sock through spin, dye, knit and QA to the displays, then sold at the sell station.
+        static string MakeAndSell(Game game)
+        {
+            string s = game.Run("click DesignerButton") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner");
+            foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) s += Taps(game, w, 10) + game.Run("wait 2");
+            return s + game.Run("tap SellStation") + game.Run("wait 3");
+        }
+
+        [Fact]
+        public void StartLoadsGameWithStartingValuesAndTutorial()
+        {
+            var game = Play.Start(tutorial: true);
+            Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+            Assert.Equal(Gm.Settings.StartingCoins, Gm.Coins);
+            Assert.Equal(Gm.Settings.StartingWool, Gm.Wool);
+            Assert.Contains("tutorial_start {tutorial_id=StartingTutorial}", game.StartOutput);
+            Assert.Contains("Welcome to the Sheep Shop", game.Run("show InfoBox"));
+        }
+
+        [Fact]
+        public void StartingTutorialLeadsStepByStepAndHoldsSaving()
+        {
+            var game = Play.Start(tutorial: true);
+            Assert.Contains("is not active", game.Run("click DesignerButton"));
+            Assert.Contains("is not active", game.Run("show Queue"));
+            Assert.Contains("step_index=0", game.Run("tap ResearchStation"));
+            Assert.Contains("step_index=1", game.Run("click de_woolsocks"));
+            string s = Taps(game, "ResearchStation", 10) + game.Run("wait 2");
+            Assert.Contains("step_index=2", s);
+            Assert.DoesNotContain("Game progress saved", s);
+            Assert.True(Socks.Researched);
+            Assert.Contains("Now it's researched, produce and sell the design!", game.Run("show InfoBox"));
+            Assert.DoesNotContain("not active", game.Run("show Queue"));
+            Assert.Contains("step_index=3", game.Run("tap Grandpa"));
+        }
+
+        [Fact]
+        public void FineWoolTutorialLeadsToBuyingTheFineSheep()
+        {
+            var game = Play.Start();
+            var fine = Designer.instance.GetDesign("de_fineeunderwear");
+            fine.Unlock();
+            fine.CompleteResearch();
+            GameStats.Set("researched_de_fineeunderwear", 1);
+            Gm.AddCoins(10000 - Gm.Coins, false);
+            Assert.Contains("It's time to purchase a new sheep from the shop!", game.Run("show InfoBox"));
+            game.Run("click ShopButton");
+            game.Run("click BuyFineSheep");
+            game.Run("click CloseShop");
+            Assert.Contains("tutorial_complete {tutorial_id=FineSheepTutorial}", game.Run("tap Sheep2"));
+            Assert.Equal(1, SheepManager.instance.GetSheepLevel(WoolType.FineWool));
+            Assert.Equal(5000, Gm.Coins);
+        }
+
+        [Fact]
+        public void ShearingAGrownSheepAddsItsWool()
+        {
+            var game = Play.Start();
+            game.Run("wait 11");
+            game.Run("tap Sheep1");
+            Assert.Equal(Gm.Settings.StartingWool + 2, Gm.Wool);
+            Assert.Contains($"WoolCount: {Gm.Wool}/{Gm.MaxWool}", game.Run("show HUD"));
+        }
+
+        [Fact]
+        public void ShearingGivesNothingUngrownAndStopsAtTheStoreMaximum()
+        {
+            var game = Play.Start();
+            game.Run("wait 11");
+            game.Run("tap Sheep1");
+            game.Run("tap Sheep1");
+            Assert.Equal(Gm.Settings.StartingWool + 2, Gm.Wool);
+            Gm.AddWool(WoolType.Wool, Gm.MaxWool - Gm.Wool - 1);
+            game.Run("wait 11");
+            game.Run("tap Sheep1");
+            Assert.Equal(Gm.MaxWool, Gm.Wool);
+            Assert.Contains("Your wool stocks are full!", game.Run("show Notifications"));
+            game.Run("wait 11");
+            game.Run("tap Sheep1");
+            Assert.Equal(Gm.MaxWool, Gm.Wool);
+        }
+
+        [Fact]
+        public void ResearchSpendsCoinsAndMumWorksTheDesign()
+        {
+            var game = Play.Start();
+            Research(game);
+            Assert.Equal(Gm.Settings.StartingCoins - 50, Gm.Coins);
+            Assert.True(Socks.Researched);
+            Assert.Contains("Researched Wool Socks", game.Run("show Notifications"));
+            game.Run("click Notification1");
+            Assert.Contains("PRODUCE:", game.Run("show Designer"));
+        }
+
+        [Fact]
+        public void ResearchWithTooFewCoinsStaysLocked()
+        {
+            var game = Play.Start();
+            Gm.SpendCoins(Gm.Coins - 40);
+            game.Run("click DesignerButton");
+            Assert.Contains("not interactable", game.Run("click de_woolsocks"));
+            Assert.Equal(40, Gm.Coins);
+            Assert.False(Socks.Researched || Socks.Researching);
+        }
+
+        [Fact]
+        public void ProducedDesignPassesEveryStationToTheDisplays()
+        {
+            var game = Play.Start();
+            Research(game);
+            game.Run("click DesignerButton");
+            game.Run("click de_woolsocks");
+            Assert.Equal(Gm.Settings.StartingWool - 2, Gm.Wool);
+            Assert.Single(Gm.ProductionQueue);
+            game.Run("click CloseDesigner");
+            foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) { Taps(game, w, 10); game.Run("wait 2"); }
+            Assert.Empty(Gm.ProductionQueue);
+            Assert.Single(SellStation.displays.SelectMany(d => d.showcasingDesign));
+        }
+
+        [Fact]
+        public void ProductionNeedsWoolAndAQueueSlot()
+        {
+            var game = Play.Start();
+            Research(game);
+            game.Run("click DesignerButton");
+            game.Run("click de_woolsocks");
+            game.Run("click de_woolsocks");
+            Assert.Contains("FULL QUEUE", game.Run("show Designer"));
+            Assert.Contains("not interactable", game.Run("click de_woolsocks"));
+            Assert.Equal(2, Gm.ProductionQueue.Count);
+            Gm.SpendWool(WoolType.Wool, Gm.Wool - 1);
+            game.Run("click CloseDesigner");
+            Taps(game, "Grandpa", 10);
+            game.Run("click DesignerButton");
+            Assert.Contains("not interactable", game.Run("click de_woolsocks"));
+            Assert.Equal(1, Gm.Wool);
+        }
+
+        [Fact]
+        public void SellingPaysCoinsAndLevelsTheDesign()
+        {
+            var game = Play.Start();
+            Research(game);
+            long coins = Gm.Coins;
+            Assert.Contains("Selling 1 clothes for 25", MakeAndSell(game));
+            Assert.Equal(coins + 25, Gm.Coins);
+            MakeAndSell(game);
+            MakeAndSell(game);
+            Assert.Equal(1, Socks.Level);
+            Assert.Contains("Design leveled up to 2!", game.Run("show Notifications"));
+        }
+
+        [Fact]
+        public void SellingTwoSocksUnlocksWoolUnderwear()
+        {
+            var game = Play.Start();
+            Research(game);
+            MakeAndSell(game);
+            game.Run("click DesignerButton");
+            Assert.Contains("PRODUCE 1 MORE WOOL SOCKS!", game.Run("show Designer"));
+            game.Run("click CloseDesigner");
+            game.Run("wait 1");
+            Assert.Contains("Unlocking: Wool Underwear", MakeAndSell(game));
+            Assert.Contains("Wool Underwear", game.Run("show NewItem"));
+            Assert.True(Designer.instance.GetDesign("de_woolunderwear").Unlocked);
+        }
+    }
+}
