@@ -50,7 +50,14 @@ namespace SheepShop.Tests
             Assert.True(Socks.Researched);
             Assert.Contains("Now it's researched, produce and sell the design!", game.Run("show InfoBox"));
             Assert.DoesNotContain("not active", game.Run("show Queue"));
-            Assert.Contains("step_index=3", game.Run("tap Grandpa"));
+            s = game.Run("tap Grandpa") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner");
+            foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) s += Taps(game, w, 10) + game.Run("wait 2");
+            s += game.Run("tap SellStation") + game.Run("wait 3");
+            Assert.Contains("step_index=10", s);
+            Assert.DoesNotContain("Game progress saved", s);
+            Assert.Contains("Upgrade a family member", game.Run("show InfoBox"));
+            Assert.Contains("step_index=11", game.Run("tap GrandpaLevel"));
+            Assert.Contains("GRANDPA", game.Run("show Characters"));
         }
 
         [Fact]
