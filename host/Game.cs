@@ -89,7 +89,7 @@ namespace SheepShop
             if (stopped || Engine.QuitRequested) return;
             stopped = true;
             Engine.SendApplicationPause(true);
-            Engine.Frame();
+            Engine.Run(1.5f);
         }
 
         const string Help = "tap NAME | click NAME | slide NAME VALUE | drag DX DY | pinch FACTOR | wait SECONDS | show NAME | pause | resume | quit | help";
