@@ -290,6 +290,7 @@ public class Orders : MonoBehaviour
         OrderAnimation(true);
 
         AchievementManager.instance.UpdatedValues(AchievementValues.OrderShipped, 1, true);
+        RateApp.OrderShipped();
 
         NotificationsManager.instance.CallNotification(activeOrder.design.Icon, "Order Completed!").onClick.AddListener(delegate { OpenUi(); });
     }
