@@ -157,8 +157,7 @@ namespace SheepShop
 
         static void Tap(GameObject go)
         {
-            var button = go.GetComponent<Button>();
-            if (button != null) { if (button.enabled && button.interactable) button.onClick.Invoke(); Engine.Run(0.25f); return; }
+            if (go.GetComponent<Button>() != null) { Click(go.name); return; }
             Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
             p.z = 0;
             Engine.SetTouches(T(0, TouchPhase.Began, p, Vector3.zero));
