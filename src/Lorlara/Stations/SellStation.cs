@@ -184,7 +184,7 @@ namespace Lorlara
 			Debug.Log("Selling " + totalStock + " clothes for " + totalCoins);
 			GameManager.Instance.CompletePurchase(totalStock.ToString() + " Items", totalCoins);
 
-			GameManager.Instance.AddCoins(totalCoins);
+			GameManager.Instance.AddCoins(totalCoins, false);
 			CreateTextPopUp.instance.CreateInstance(transform.position, 4, "+" +  NumberDisplay.GetDisplay(totalCoins, true), Vector3.up, 2, Color.green, 5, true, Color.gray, 0.1f);
 
 			CustomerManagment.instance.MarkCustomerForLeaving(true);
