@@ -6,6 +6,7 @@ using Lorlara;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static SheepShop.Tests.Play;
 
 namespace SheepShop.Tests
 {
@@ -182,12 +183,12 @@ namespace SheepShop.Tests
 
             Assert.False(Designer.instance.GetDesign("de_woolsocks").Researched);
             game.Run("pause");
-            EditSave(s => s.dateTime = s.dateTime.AddHours(-1));
+            EditSave(s => s.dateTime = s.dateTime.AddHours(-5));
             Assert.Contains("Loading scene 0", game.Run("resume"));
             Assert.NotSame(gm, GameManager.Instance);
             Assert.True(Designer.instance.GetDesign("de_woolsocks").Researched);
             game.Run("wait 2");
-            Assert.Contains("You were away for 1h", game.Run("show AwayPopup"));
+            Assert.Contains("You were away for 5h", game.Run("show AwayPopup"));
             Assert.Contains("not active", game.Run("show DailyReward"));
 
             game.Run("quit");
@@ -195,6 +196,34 @@ namespace SheepShop.Tests
             game = Play.Start(folder);
             Assert.Contains("We got you a gift", game.Run("show DailyReward"));
             Assert.Single(GameManager.Instance.CharacterTab.SaveInventory());
+        }
+
+        [Fact]
+        public void TimeAwayIsNotGivenToWorkStartedAfterTheLoad()
+        {
+            string folder = Play.NewFolder();
+            var game = Play.Start(folder);
+            Run(game, "click CharactersButton", "click SelectMum", "click LevelUp", "click LevelUp", "click CloseCharacters", "quit");
+            EditSave(s => s.dateTime = s.dateTime.AddHours(-1));
+
+            game = Play.Start(folder);
+            Run(game, "click DesignerButton", "click de_woolsocks", "wait 3");
+            Assert.False(Designer.instance.GetDesign("de_woolsocks").Researched);
+        }
+
+        [Fact]
+        public void RestartKeepsXpAsSavedWhilePlayStillAddsIt()
+        {
+            string folder = Play.NewFolder();
+            var game = Play.Start(folder);
+            Research(game);
+            int xp = GameManager.Instance.Xp;
+            game.Run("quit");
+
+            game = Play.Start(folder);
+            Assert.Equal(xp, GameManager.Instance.Xp);
+            ProduceAndSell(game);
+            Assert.True(GameManager.Instance.Xp > xp);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using Lorlara;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static SheepShop.Tests.Play;
 
 namespace SheepShop.Tests
 {
@@ -17,13 +18,15 @@ namespace SheepShop.Tests
         static string Research(Game game) =>
             game.Run("click DesignerButton") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner") + Taps(game, "Mum", 10) + game.Run("wait 2");
 
-        // One sock through spin, dye, knit and QA to the displays, then sold at the sell station.
-        static string MakeAndSell(Game game)
+        // A sock chosen before goes through spin, dye, knit and QA to the displays, then is sold at the sell station.
+        static string Sock(Game game)
         {
-            string s = game.Run("click DesignerButton") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner");
+            string s = "";
             foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) s += Taps(game, w, 10) + game.Run("wait 2");
             return s + game.Run("tap SellStation") + game.Run("wait 3");
         }
+
+        static string MakeAndSell(Game game) => Run(game, "click DesignerButton", "click de_woolsocks", "click CloseDesigner") + Sock(game);
 
         [Fact]
         public void StartLoadsGameWithStartingValuesAndTutorial()
@@ -37,7 +40,7 @@ namespace SheepShop.Tests
         }
 
         [Fact]
-        public void StartingTutorialLeadsStepByStepAndHoldsSaving()
+        public void StartingTutorialLeadsStepByStepAndHoldsSavingToItsEnd()
         {
             var game = Play.Start(tutorial: true);
             Assert.Contains("is not active", game.Run("click DesignerButton"));
@@ -46,18 +49,25 @@ namespace SheepShop.Tests
             Assert.Contains("step_index=1", game.Run("click de_woolsocks"));
             string s = Taps(game, "ResearchStation", 10) + game.Run("wait 2");
             Assert.Contains("step_index=2", s);
-            Assert.DoesNotContain("Game progress saved", s);
             Assert.True(Socks.Researched);
             Assert.Contains("Now it's researched, produce and sell the design!", game.Run("show InfoBox"));
             Assert.DoesNotContain("not active", game.Run("show Queue"));
-            s = game.Run("tap Grandpa") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner");
-            foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) s += Taps(game, w, 10) + game.Run("wait 2");
-            s += game.Run("tap SellStation") + game.Run("wait 3");
+            s += Run(game, "tap Grandpa", "click de_woolsocks", "click CloseDesigner") + Sock(game);
             Assert.Contains("step_index=10", s);
-            Assert.DoesNotContain("Game progress saved", s);
             Assert.Contains("Upgrade a family member", game.Run("show InfoBox"));
-            Assert.Contains("step_index=11", game.Run("tap GrandpaLevel"));
+            string level = game.Run("tap GrandpaLevel");
+            Assert.Contains("step_index=11", level);
             Assert.Contains("GRANDPA", game.Run("show Characters"));
+
+            // The rest as the README plays it: the first save comes with the end.
+            s += level + Run(game, "click LevelUp", "click CloseCharacters", "wait 1", "tap Grandpa", "click de_woolsocks", "click CloseDesigner") + Sock(game);
+            s += Run(game, "wait 2", "tap Sheep1", "wait 3", "tap Sheep1Level", "click BuyWoolSheep", "click CloseShop", "wait 1", "tap Sheep1", "wait 3");
+            s += Run(game, "click DesignerButton", "click de_woolsocks", "click CloseDesigner") + Sock(game) + Run(game, "wait 2", "click CharactersButton");
+            foreach (var w in new[] { "Mum", "Dad", "Grandma", "MC" }) s += Run(game, "click Select" + w, "click LevelUp");
+            s += Run(game, "click CloseCharacters", "wait 1", "click DesignerButton", "click de_woolsocks", "click CloseDesigner") + Sock(game);
+            int end = s.IndexOf("Starting tutorial complete.");
+            Assert.True(end >= 0);
+            Assert.True(s.IndexOf("Game progress saved") > end);
         }
 
         [Fact]
@@ -76,6 +86,22 @@ namespace SheepShop.Tests
             Assert.Contains("tutorial_complete {tutorial_id=FineSheepTutorial}", game.Run("tap Sheep2"));
             Assert.Equal(1, SheepManager.instance.GetSheepLevel(WoolType.FineWool));
             Assert.Equal(5000, Gm.Coins);
+
+            // Afterwards the HUD is back, the sheep are sheared and the shop's tabs change.
+            Assert.Contains("Coins: 5000", game.Run("show HUD"));
+            game.Run("click DesignerButton");
+            Assert.Contains("WOOL SOCKS", game.Run("show Designer"));
+            game.Run("click CloseDesigner");
+            game.Run("wait 11");
+            game.Run("tap Sheep1");
+            Assert.Contains($"WoolCount: {Gm.Settings.StartingWool + 2}/", game.Run("show HUD"));
+            game.Run("click ShopButton");
+            game.Run("click CoinsTab");
+            Assert.Contains("CoinDealTitle", game.Run("show Shop"));
+            game.Run("click CloseShop");
+            game.Run("wait 1");
+            game.Run("click CharactersButton");
+            Assert.DoesNotContain("not active", game.Run("click CloseCharacters"));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.Linq;
 using Lorlara;
 using UnityEngine;
 using Xunit;
+using static SheepShop.Tests.Play;
 
 namespace SheepShop.Tests
 {
@@ -9,8 +10,6 @@ namespace SheepShop.Tests
     public class Jobs8Tests
     {
         static GameManager Gm => GameManager.Instance;
-
-        static string Run(Game game, params string[] commands) => string.Concat(commands.Select(game.Run));
 
         static Character Who(string name) => Gm.CharacterTab.characters.First(c => c.name == name);
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Lorlara;
 using UnityEngine;
 using Xunit;
@@ -15,5 +16,7 @@ namespace SheepShop.Tests
 
         public static Game Start(string folder = null, bool tutorial = false) =>
             Game.Start(folder ?? NewFolder(), tutorial ? null : () => Resources.Load<GameSettings>("GameSettings").SkipStartingTutorial = true);
+
+        public static string Run(Game game, params string[] commands) => string.Concat(commands.Select(game.Run));
     }
 }

@@ -626,6 +626,8 @@ namespace Lorlara
 
         public void AddXp(int amount)
         {
+            // xp given while a loaded game is set up is already in the save
+            if (!allowingSave && persistence.GameLoadedCorrectly) return;
             xp += amount;
             userInterface.SetXp(xp);
         }

@@ -10,7 +10,6 @@ namespace Lorlara
     {
         [SerializeField] private GameObject awayPopup;
         [SerializeField] private Text awayText;
-        [SerializeField] private float maxSimulatedTime = 4 * 3600f;
 
         [HideInInspector] public bool holdOffPopup;
 
@@ -19,6 +18,7 @@ namespace Lorlara
         private float timeAway;
         private List<SavedActiveDesign> savedActiveDesigns = new List<SavedActiveDesign>();
         private List<string> savedQueue = new List<string>();
+        private HashSet<ActiveDesign> restoredDesigns = new HashSet<ActiveDesign>();
         private Order activeOrder;
         private int orderMadeBefore;
 
@@ -26,7 +26,7 @@ namespace Lorlara
         {
             hasData = true;
             this.simulateWork = simulateWork;
-            timeAway = Mathf.Clamp((float)loginDifference.TotalSeconds, 0, maxSimulatedTime);
+            timeAway = (float)loginDifference.TotalSeconds;
             this.savedActiveDesigns = new List<SavedActiveDesign>(savedActiveDesigns);
             savedQueue = new List<string>(queue);
             this.activeOrder = activeOrder;
@@ -56,6 +56,7 @@ namespace Lorlara
                 designer.ForceDesignToQueue(designId);
             }
 
+            restoredDesigns = new HashSet<ActiveDesign>(ActiveDesign.GetActiveDesigns());
             Debug.Log(string.Format("Restored {0} designs at stations and {1} in the queue, simulating {2} seconds away.", savedActiveDesigns.Count, savedQueue.Count, timeAway));
 
             if (simulateWork && timeAway > 0)
@@ -64,7 +65,8 @@ namespace Lorlara
             }
         }
 
-        // Each worker works for the time away at its Wps; hand-overs between stations run as in play.
+        // Each worker works the restored designs for the time away at its Wps; hand-overs between stations run as in play.
+        // Work started after the load is left to play.
         private IEnumerator Simulate(float seconds, bool showPopup)
         {
             GameSettings settings = GameManager.Instance.Settings;
@@ -81,7 +83,7 @@ namespace Lorlara
                     foreach (Station station in stations)
                     {
                         Worker worker = station.GetWorker();
-                        if (station.GetStationType() == StationType.Sell || worker == null || worker.Wps <= 0 || !station.IsWorking())
+                        if (station.GetStationType() == StationType.Sell || worker == null || worker.Wps <= 0 || !station.IsWorking() || !restoredDesigns.Contains(station.CurrentDesign))
                         {
                             continue;
                         }

@@ -610,6 +610,13 @@ namespace Lorlara
             yield return StartCoroutine(Tap(fineSheep,true));
 
             //Fin.
+            EndFirstTutorial();
+            UnlockQueue();
+            UnlockCurrency();
+            UnlockWool();
+            allowingSheeringOfSheep = true;
+            allowChangingShopTabs = true;
+            characterExitButton.SetActive(true);
             AllowSaving(true);
             allowRefundingItems = true;
             inTutorial = false;
