@@ -18,7 +18,6 @@ namespace Lorlara
         private float timeAway;
         private List<SavedActiveDesign> savedActiveDesigns = new List<SavedActiveDesign>();
         private List<string> savedQueue = new List<string>();
-        private HashSet<ActiveDesign> restoredDesigns = new HashSet<ActiveDesign>();
         private Order activeOrder;
         private int orderMadeBefore;
 
@@ -56,18 +55,17 @@ namespace Lorlara
                 designer.ForceDesignToQueue(designId);
             }
 
-            restoredDesigns = new HashSet<ActiveDesign>(ActiveDesign.GetActiveDesigns());
             Debug.Log(string.Format("Restored {0} designs at stations and {1} in the queue, simulating {2} seconds away.", savedActiveDesigns.Count, savedQueue.Count, timeAway));
 
             if (simulateWork && timeAway > 0)
             {
-                StartCoroutine(Simulate(timeAway, showPopup));
+                StartCoroutine(Simulate(timeAway, new HashSet<ActiveDesign>(ActiveDesign.GetActiveDesigns()), showPopup));
             }
         }
 
-        // Each worker works the restored designs for the time away at its Wps; hand-overs between stations run as in play.
-        // Work started after the load is left to play.
-        private IEnumerator Simulate(float seconds, bool showPopup)
+        // Each worker works the restored designs (all that are active right after the load) for the time away at its Wps;
+        // hand-overs between stations run as in play. Work started after the load is left to play.
+        private IEnumerator Simulate(float seconds, HashSet<ActiveDesign> restoredDesigns, bool showPopup)
         {
             GameSettings settings = GameManager.Instance.Settings;
             float idleLimit = settings.ItemThrowTime + settings.StationFreeCheckDelay + settings.StationAnimationPlayTime + settings.GrandpaYieldBetweenWork;
