@@ -128,11 +128,13 @@ namespace SheepShop
             }
         }
 
-        // Starts the GameManager after every other object of the scene has woken (it reads their instances in Awake).
+        // Starts the GameManager after every other object of the scene has woken (it reads their instances in Awake),
+        // then has the options open for the first frame, so they load the kept volumes and set the mixer, and closes them.
         class Starter : MonoBehaviour
         {
-            public GameObject target;
-            void Awake() => target.SetActive(true);
+            public GameObject target, options;
+            void Awake() { target.SetActive(true); options.SetActive(true); }
+            void Update() { options.SetActive(false); enabled = false; }
         }
 
         static void BuildUi()
@@ -508,7 +510,9 @@ namespace SheepShop
 
             var gmGo = Find("GameManager");
             gmGo.SetActive(false);
-            Add<Starter>(Obj("Starter")).target = gmGo;
+            var starter = Add<Starter>(Obj("Starter"));
+            starter.target = gmGo;
+            starter.options = optGo;
         }
 
         class DecorationRelay : MonoBehaviour

@@ -1,15 +1,12 @@
-// Stands in for Unity's Animator (records triggers) and AnimationCurve (linear between keys).
+// Stands in for Unity's Animator and AnimationCurve (linear between keys).
 using System;
 
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        public string LastTrigger { get; private set; }
-
         public void SetTrigger(string name)
         {
-            LastTrigger = name;
         }
     }
 

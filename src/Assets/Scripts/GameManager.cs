@@ -346,6 +346,7 @@ namespace Lorlara
             characters.SetupCharacters();
             timeSimulation.SimulateTime(true);
             allowingSave = true;
+            if (persistence.GameLoadedCorrectly && !persistence.Save.hasRequestedNotificationAccess) MobileNotifcations.instance.Check();
             menuCanvas = GameObject.FindGameObjectWithTag("MenuCanvas");
             if (menuCanvas)
             {

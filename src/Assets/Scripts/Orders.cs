@@ -388,9 +388,9 @@ public class Orders : MonoBehaviour
         long coins = activeOrder.SellingPriceOfOrder;
         if(timesTwo)
             coins *= 2;
-        GameManager.Instance.AddCoins(coins);
+        GameManager.Instance.AddCoins(coins, false);
 
-        CreateTextPopUp.instance.CreateInstance(box.transform.position, 4, "+" + NumberDisplay.GetDisplay(coins * GameManager.Instance.CoinBoostAmount), Vector3.up, 2f, Color.green, 5f, true, Color.gray, 0.1f);
+        CreateTextPopUp.instance.CreateInstance(box.transform.position, 4, "+" + NumberDisplay.GetDisplay(coins), Vector3.up, 2f, Color.green, 5f, true, Color.gray, 0.1f);
 
         // FX
         FXPooling.CallFX<FXFlyToTarget>(FXID.CashOut, box.transform.position, null).Setup(GameManager.Instance.GetUserInterface().GetCoinWindowTransform(), Util.GetCoinFXCountForCoinGain(coins), GameManager.Instance.GetUserInterface().UpdateCoinDisplayFromGameManager);

@@ -180,6 +180,7 @@ namespace Lorlara
 			AchievementManager.instance.UpdatedValues(AchievementValues.ItemsSold, totalStock, true);
 			activeWorker.PlayWorkAnimationForTime(2);
 			RateApp.Check();
+			PacksHolder.instance.Check();
 
 			Debug.Log("Selling " + totalStock + " clothes for " + totalCoins);
 			GameManager.Instance.CompletePurchase(totalStock.ToString() + " Items", totalCoins);

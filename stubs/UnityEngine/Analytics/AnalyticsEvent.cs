@@ -1,4 +1,4 @@
-// Stands in for Unity Analytics' AnalyticsEvent: prints each event and keeps it in Events.
+// Stands in for Unity Analytics' AnalyticsEvent: prints each event.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.StandIn;
@@ -7,12 +7,9 @@ namespace UnityEngine.Analytics
 {
     public static class AnalyticsEvent
     {
-        public static List<string> Events = new List<string>();
-
         public static void Custom(string customEventName, IDictionary<string, object> eventData)
         {
             string line = customEventName + " {" + string.Join(",", eventData.Select(p => p.Key + "=" + p.Value)) + "}";
-            Events.Add(line);
             Engine.Log("Analytics: " + line);
         }
 

@@ -63,7 +63,6 @@ namespace UnityEngine.StandIn
             PlayerPrefs.Reset();
             Resources.Reset();
             AppStore.Store.Sells = false;
-            UnityEngine.Analytics.AnalyticsEvent.Events.Clear();
             UTNotifications.Manager.ResetState();
             GoogleMobileAds.Api.RewardBasedVideoAd.ResetState();
             UnityMainThreadDispatcher.ResetState();
@@ -130,8 +129,6 @@ namespace UnityEngine.StandIn
         }
 
         public static void SendApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
-
-        public static void SendApplicationFocus(bool focus) => Broadcast("OnApplicationFocus", focus);
 
         static void Broadcast(string message, bool value)
         {

@@ -1,4 +1,4 @@
-// Stands in for Unity UI's Selectable, Button, Slider and Toggle.
+// Stands in for Unity UI's Selectable, Button and Slider.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -13,15 +13,6 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         public UnityEvent onClick = new UnityEvent();
-
-        // Called by the host for a player's click; false when the button cannot be clicked.
-        public bool Click()
-        {
-            if (!gameObject.activeInHierarchy || !enabled || !interactable)
-                return false;
-            onClick.Invoke();
-            return true;
-        }
     }
 
     public class Slider : Selectable
@@ -42,9 +33,5 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-    }
-
-    public class Toggle : Selectable
-    {
     }
 }

@@ -148,7 +148,10 @@ namespace Lorlara
 
         public bool CanLevelUpSheep(WoolType woolType)
         {
-            return GetSheepData(woolType, GetSheepLevel(woolType) + 1, out _, out _, out _);
+            int wool;
+            int cost;
+            float growTime;
+            return GetSheepData(woolType, GetSheepLevel(woolType) + 1, out wool, out cost, out growTime);
         }
 
         public bool CanAffordNextLevel(WoolType woolType)
@@ -158,22 +161,28 @@ namespace Lorlara
 
         public int GetNextLevelPrice(WoolType woolType)
         {
+            int wool;
             int cost;
-            GetSheepData(woolType, GetSheepLevel(woolType) + 1, out _, out cost, out _);
+            float growTime;
+            GetSheepData(woolType, GetSheepLevel(woolType) + 1, out wool, out cost, out growTime);
             return cost;
         }
 
         public int GetWoolPerShear(WoolType woolType)
         {
             int wool;
-            GetSheepData(woolType, GetSheepLevel(woolType), out wool, out _, out _);
+            int cost;
+            float growTime;
+            GetSheepData(woolType, GetSheepLevel(woolType), out wool, out cost, out growTime);
             return wool;
         }
 
         public float GetGrowTime(WoolType woolType)
         {
+            int wool;
+            int cost;
             float growTime;
-            GetSheepData(woolType, GetSheepLevel(woolType), out _, out _, out growTime);
+            GetSheepData(woolType, GetSheepLevel(woolType), out wool, out cost, out growTime);
             return growTime;
         }
 

@@ -1,7 +1,5 @@
-namespace Lorlara.FX
-{
-    public enum FXID
-    {
+namespace Lorlara.FX {
+    public enum FXID {
         Tap,
         Pointer,
         FlyFromTo,

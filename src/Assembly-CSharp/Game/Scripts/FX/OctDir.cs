@@ -1,7 +1,5 @@
-namespace Lorlara.FX
-{
-    public enum OctDir
-    {
+namespace Lorlara.FX {
+    public enum OctDir {
         Up,
         UpRight,
         Right,

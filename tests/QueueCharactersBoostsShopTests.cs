@@ -1,28 +1,24 @@
 using System.Linq;
 using Lorlara;
-using UnityEngine;
 using Xunit;
 using static SheepShop.Tests.Play;
 
 namespace SheepShop.Tests
 {
     // Jobs 8 and 10-16: queue slots, characters, boosts, sheep, wool stores, tap power, coins for buttons, store purchases.
-    public class Jobs8Tests
+    public class QueueCharactersBoostsShopTests
     {
         static GameManager Gm => GameManager.Instance;
 
         static Character Who(string name) => Gm.CharacterTab.characters.First(c => c.name == name);
-
-        static void ResearchSocks(Game game, int taps) =>
-            Run(game, new[] { "click DesignerButton", "click de_woolsocks" }.Concat(Enumerable.Repeat("tap ResearchStation", taps)).ToArray());
 
         [Fact]
         public void QueueSlotsBoughtForCoinsAndButtonsAreKeptAndAnItemComesOut()
         {
             var folder = Play.NewFolder();
             var game = Play.Start(folder);
-            ResearchSocks(game, 10);
-            Run(game, "wait 1", "click DesignerButton", "click de_woolsocks", "click de_woolsocks", "click CloseDesigner");
+            Research(game);
+            Run(game, "click DesignerButton", "click de_woolsocks", "click de_woolsocks", "click CloseDesigner");
             Assert.Equal(2, Gm.ProductionQueue.Count);
             Run(game, "click Slot2", "click Slot2");
             Assert.Single(Gm.ProductionQueue);
@@ -109,8 +105,8 @@ namespace SheepShop.Tests
             Assert.Equal(1, SheepManager.instance.GetSheepLevel(WoolType.FineWool));
             Assert.Equal(110, Gm.Coins);
             Assert.Contains("1 > 2", page);
-            Assert.DoesNotContain("FineWool is not active", game.Run("click FineWool"));
-            Assert.DoesNotContain("not active", game.Run("tap Sheep2"));
+            Assert.True(Active(game, "FineWool"));
+            Assert.True(Active(game, "Sheep2"));
         }
 
         [Fact]
@@ -137,7 +133,8 @@ namespace SheepShop.Tests
             Assert.Equal(2, Gm.GetTapBoost());
             Assert.Equal(100, Gm.Coins);
             Assert.Contains("TapPowerNow: X2", page);
-            ResearchSocks(game, 5);
+            Run(game, "click CloseShop", "click DesignerButton", "click de_woolsocks", "click CloseDesigner");
+            Taps(game, "Mum", 5);
             Assert.True(GameStats.ContainsInt("researched_de_woolsocks"));
         }
 
@@ -191,10 +188,27 @@ namespace SheepShop.Tests
             Assert.Contains("PackTimer: 23h 59m", win);
             Assert.Contains("priceText: Unavailable", win);
             Assert.Contains("BuyPack is not interactable", win);
-            Assert.Contains("purchase of x2coins failed: unpaid", Run(game, "click ClosePack", "click DoubleCoinsButton", "click BuyDoubleCoins"));
+            Assert.Contains("Purchase of x2coins failed: unpaid", Run(game, "click ClosePack", "click DoubleCoinsButton", "click BuyDoubleCoins"));
             Assert.False(Gm.X2Coins);
             Assert.Equal(50, Gm.Buttons);
             Assert.Equal(150, Gm.Coins);
+        }
+
+        [Fact]
+        public void LimitedPackShowsItselfOnceAfterTheFirstWoolSkirtIsSold()
+        {
+            var folder = Play.NewFolder();
+            var game = Play.Start(folder);
+            Research(game);
+            GameStats.Set("de_woolskirt", 1);
+            Assert.False(Active(game, "PackWindow"));
+            Assert.Contains("Selling 1 clothes", MakeAndSell(game));
+            Assert.Contains("titleText: LIMITED PACK", game.Run("show PackWindow"));
+            game.Run("quit");
+
+            game = Play.Start(folder);
+            Assert.Contains("Selling 1 clothes", MakeAndSell(game));
+            Assert.False(Active(game, "PackWindow"));
         }
 
         [Fact]

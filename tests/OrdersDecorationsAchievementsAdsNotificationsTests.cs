@@ -1,30 +1,21 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Lorlara;
-using UnityEngine;
 using Xunit;
+using static SheepShop.Tests.Play;
 
 namespace SheepShop.Tests
 {
-    public class Jobs9Tests
+    public class OrdersDecorationsAchievementsAdsNotificationsTests
     {
-        static string Runs(Game g, string cmds, int n) => string.Concat(Enumerable.Range(0, n).SelectMany(_ => cmds.Split('\n')).Select(g.Run));
-
-        static string Research(Game g, string id, int taps)
-        {
-            g.Run("click DesignerButton");
-            return g.Run("click " + id) + Runs(g, "tap Mum", taps);
-        }
+        static string Research(Game g, string id, int taps) => Run(g, "click DesignerButton", "click " + id) + Taps(g, "Mum", taps);
 
         // Queues n of a design and taps each worker along the line until they are sold; an idle Grandpa opens the designer.
         static string Produce(Game g, string id, int n)
         {
-            string o = Runs(g, "click DesignerButton\nclick " + id, n);
-            g.Run("click CloseDesigner");
+            string o = string.Concat(Enumerable.Range(0, n).Select(_ => Run(g, "click DesignerButton", "click " + id))) + g.Run("click CloseDesigner");
             foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC", "Brother" })
-            {
-                o += Runs(g, "tap " + w, 11 * n + 2);
-                g.Run("click CloseDesigner");
-            }
+                o += Taps(g, w, 11 * n + 2) + g.Run("click CloseDesigner");
             return o;
         }
 
@@ -46,17 +37,17 @@ namespace SheepShop.Tests
 
         static Order Order => Orders.instance.activeOrder;
 
-        static bool Active(Game g, string name) => !g.Run("show " + name).Contains(" active");
-
-        [Fact]
-        public void OrderDeliveredFromQaIsCollected()
+        [Theory]
+        [InlineData("Collect", 1)]
+        [InlineData("CollectX2", 2)]
+        public void OrderDeliveredFromQaIsCollectedForTheWindowsAmountUnderTheAdBoost(string button, int times)
         {
             var g = UnderwearSold();
             Assert.True(Active(g, "OrderBox"));
             g.Run("wait 31");
             Assert.Contains("New Order In!", g.Run("show OrderBox"));
             g.Run("tap OrderBox");
-            Assert.Contains("x4", g.Run("show Orders"));
+            Assert.Contains("x" + Order.amountNeeded, g.Run("show Orders"));
             g.Run("click StartOrder");
             string id = Order.designId;
             Shear(g, 6);
@@ -64,10 +55,10 @@ namespace SheepShop.Tests
             Produce(g, id, 2);
             Assert.True(Order.completed);
             Assert.Contains("Order Completed!", g.Run("show OrderBox"));
-            g.Run("tap OrderBox");
-            long coins = GameManager.Instance.Coins, price = Order.SellingPriceOfOrder;
-            g.Run("click CollectX2");
-            Assert.Equal(coins + 2 * price, GameManager.Instance.Coins);
+            Run(g, "click BoostButton", "click WatchAd", "tap OrderBox");
+            long coins = GameManager.Instance.Coins, amount = long.Parse(Regex.Match(g.Run("show Orders"), @"collectCoins: (\d+)").Groups[1].Value);
+            Assert.DoesNotContain("2x boost active: Doubling", g.Run("click " + button));
+            Assert.Equal(coins + times * amount, GameManager.Instance.Coins);
             Assert.Null(Order);
             Assert.Equal(1, AchievementManager.instance.GetValue(AchievementValues.OrderShipped));
         }
@@ -109,7 +100,7 @@ namespace SheepShop.Tests
             g.Run("click CharactersButton");
             g.Run("click SelectMC");
             Assert.False(Active(g, "DecorLevel1"));
-            Runs(g, "click LevelUp", 5);
+            Run(g, Enumerable.Repeat("click LevelUp", 5).ToArray());
             Assert.True(Active(g, "DecorLevel1"));
         }
 
@@ -136,7 +127,8 @@ namespace SheepShop.Tests
             Research(g, "de_woolsocks", 11);
             int xp = GameManager.Instance.Xp;
             Produce(g, "de_woolsocks", 2);
-            Assert.True(GameManager.Instance.Xp >= xp + 10 + 10 + 10);
+            // Two sales, Tiny Tapper, First Sale, and Wool Underwear unlocked.
+            Assert.Equal(xp + 2 * 5 + 10 + 10 + 6, GameManager.Instance.Xp);
             g.Run("click AchievementsButton");
             string w = g.Run("show Achievements");
             Assert.Contains("Tiny Tapper\nprogressText: COMPLETED!", w);
@@ -180,13 +172,21 @@ namespace SheepShop.Tests
         }
 
         [Fact]
-        public void NotificationCardOpensTheDesigner()
+        public void SavedGameAsksOnceForNotificationPermission()
         {
-            var g = Play.Start();
+            string folder = Play.NewFolder();
+            var g = Play.Start(folder);
             Research(g, "de_woolsocks", 11);
-            Assert.Contains("Researched Wool Socks", g.Run("show Notifications"));
-            g.Run("click Notification1");
-            Assert.True(Active(g, "Designer"));
+            Assert.False(Active(g, "NotificationPermission"));
+            g.Run("quit");
+            g = Play.Start(folder);
+            Assert.Contains("ALLOW NOTIFICATIONS?", g.Run("show NotificationPermission"));
+            g.Run("click DenyNotifications");
+            Assert.False(Active(g, "NotificationPermission"));
+            Assert.Equal(0, GameStats.GetInt("notificationsEnabled"));
+            g.Run("quit");
+            g = Play.Start(folder);
+            Assert.False(Active(g, "NotificationPermission"));
         }
 
         [Fact]

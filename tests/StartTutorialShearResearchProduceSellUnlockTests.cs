@@ -1,48 +1,32 @@
-using System.Linq;
 using Lorlara;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static SheepShop.Tests.Play;
 
 namespace SheepShop.Tests
 {
-    public class Jobs7Tests
+    public class StartTutorialShearResearchProduceSellUnlockTests
     {
         static GameManager Gm => GameManager.Instance;
         static Design Socks => Designer.instance.GetDesign("de_woolsocks");
 
-        static string Taps(Game game, string name, int n) =>
-            string.Concat(Enumerable.Range(0, n).Select(_ => game.Run("tap " + name)));
-
-        static string Research(Game game) =>
-            game.Run("click DesignerButton") + game.Run("click de_woolsocks") + game.Run("click CloseDesigner") + Taps(game, "Mum", 10) + game.Run("wait 2");
-
-        // A sock chosen before goes through spin, dye, knit and QA to the displays, then is sold at the sell station.
-        static string Sock(Game game)
-        {
-            string s = "";
-            foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) s += Taps(game, w, 10) + game.Run("wait 2");
-            return s + game.Run("tap SellStation") + game.Run("wait 3");
-        }
-
-        static string MakeAndSell(Game game) => Run(game, "click DesignerButton", "click de_woolsocks", "click CloseDesigner") + Sock(game);
-
         [Fact]
-        public void StartLoadsGameWithStartingValuesAndTutorial()
+        public void StartLoadsGameWithStartingValuesInTheHud()
         {
-            var game = Play.Start(tutorial: true);
+            var game = Play.Start();
             Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
-            Assert.Equal(Gm.Settings.StartingCoins, Gm.Coins);
-            Assert.Equal(Gm.Settings.StartingWool, Gm.Wool);
-            Assert.Contains("tutorial_start {tutorial_id=StartingTutorial}", game.StartOutput);
-            Assert.Contains("Welcome to the Sheep Shop", game.Run("show InfoBox"));
+            Assert.Equal((Gm.Settings.StartingCoins, Gm.Settings.StartingButtons, Gm.Settings.StartingWool), (Gm.Coins, Gm.Buttons, Gm.Wool));
+            string hud = game.Run("show HUD");
+            Assert.Contains($"Coins: {Gm.Coins}\nButtons: {Gm.Buttons}\n", hud);
+            Assert.Contains($"WoolCount: {Gm.Wool}/", hud);
         }
 
         [Fact]
         public void StartingTutorialLeadsStepByStepAndHoldsSavingToItsEnd()
         {
             var game = Play.Start(tutorial: true);
+            Assert.Contains("tutorial_start {tutorial_id=StartingTutorial}", game.StartOutput);
+            Assert.Contains("Welcome to the Sheep Shop", game.Run("show InfoBox"));
             Assert.Contains("is not active", game.Run("click DesignerButton"));
             Assert.Contains("is not active", game.Run("show Queue"));
             Assert.Contains("step_index=0", game.Run("tap ResearchStation"));
@@ -51,7 +35,7 @@ namespace SheepShop.Tests
             Assert.Contains("step_index=2", s);
             Assert.True(Socks.Researched);
             Assert.Contains("Now it's researched, produce and sell the design!", game.Run("show InfoBox"));
-            Assert.DoesNotContain("not active", game.Run("show Queue"));
+            Assert.True(Active(game, "Queue"));
             s += Run(game, "tap Grandpa", "click de_woolsocks", "click CloseDesigner") + Sock(game);
             Assert.Contains("step_index=10", s);
             Assert.Contains("Upgrade a family member", game.Run("show InfoBox"));
@@ -101,17 +85,7 @@ namespace SheepShop.Tests
             game.Run("click CloseShop");
             game.Run("wait 1");
             game.Run("click CharactersButton");
-            Assert.DoesNotContain("not active", game.Run("click CloseCharacters"));
-        }
-
-        [Fact]
-        public void ShearingAGrownSheepAddsItsWool()
-        {
-            var game = Play.Start();
-            game.Run("wait 11");
-            game.Run("tap Sheep1");
-            Assert.Equal(Gm.Settings.StartingWool + 2, Gm.Wool);
-            Assert.Contains($"WoolCount: {Gm.Wool}/{Gm.MaxWool}", game.Run("show HUD"));
+            Assert.True(Active(game, "CloseCharacters"));
         }
 
         [Fact]
@@ -156,21 +130,6 @@ namespace SheepShop.Tests
         }
 
         [Fact]
-        public void ProducedDesignPassesEveryStationToTheDisplays()
-        {
-            var game = Play.Start();
-            Research(game);
-            game.Run("click DesignerButton");
-            game.Run("click de_woolsocks");
-            Assert.Equal(Gm.Settings.StartingWool - 2, Gm.Wool);
-            Assert.Single(Gm.ProductionQueue);
-            game.Run("click CloseDesigner");
-            foreach (var w in new[] { "Grandpa", "Dad", "Grandma", "MC" }) { Taps(game, w, 10); game.Run("wait 2"); }
-            Assert.Empty(Gm.ProductionQueue);
-            Assert.Single(SellStation.displays.SelectMany(d => d.showcasingDesign));
-        }
-
-        [Fact]
         public void ProductionNeedsWoolAndAQueueSlot()
         {
             var game = Play.Start();
@@ -190,12 +149,17 @@ namespace SheepShop.Tests
         }
 
         [Fact]
-        public void SellingPaysCoinsAndLevelsTheDesign()
+        public void ProducedDesignPassesEveryStationToTheDisplaysAndSellingPaysAndLevelsIt()
         {
             var game = Play.Start();
             Research(game);
             long coins = Gm.Coins;
-            Assert.Contains("Selling 1 clothes for 25", MakeAndSell(game));
+            Run(game, "click DesignerButton", "click de_woolsocks");
+            Assert.Equal(Gm.Settings.StartingWool - 2, Gm.Wool);
+            Assert.Single(Gm.ProductionQueue);
+            game.Run("click CloseDesigner");
+            Assert.Contains("Selling 1 clothes for 25", Sock(game));
+            Assert.Empty(Gm.ProductionQueue);
             Assert.Equal(coins + 25, Gm.Coins);
             MakeAndSell(game);
             MakeAndSell(game);

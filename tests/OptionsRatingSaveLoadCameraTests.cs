@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Lorlara;
 using UnityEngine;
@@ -11,11 +10,13 @@ using static SheepShop.Tests.Play;
 namespace SheepShop.Tests
 {
     // Jobs 22-25: options, rating prompt, save/load/offline progress, camera.
-    public class Jobs10Tests
+    public class OptionsRatingSaveLoadCameraTests
     {
+        static Options Options => Lorlara.UI.UserInterface.Instance.GetComponentsInChildren<Options>(true)[0];
+
         static float Mixer(string name)
         {
-            UnityEngine.Object.FindObjectOfType<Options>().mixer.GetFloat(name, out float v);
+            Options.mixer.GetFloat(name, out float v);
             return v;
         }
 
@@ -28,27 +29,6 @@ namespace SheepShop.Tests
 #pragma warning disable SYSLIB0011
                 new BinaryFormatter().Serialize(file, save);
 #pragma warning restore SYSLIB0011
-        }
-
-        static void Research(Game game)
-        {
-            game.Run("click DesignerButton");
-            game.Run("click de_woolsocks");
-            for (int i = 0; i < 11; i++) game.Run("tap Mum");
-            game.Run("wait 1");
-        }
-
-        static void ProduceAndSell(Game game)
-        {
-            game.Run("click DesignerButton");
-            game.Run("click de_woolsocks");
-            game.Run("click CloseDesigner");
-            foreach (var worker in new[] { "Grandpa", "Dad", "Grandma", "MC" })
-            {
-                for (int i = 0; i < 12; i++) game.Run("tap " + worker);
-                game.Run("wait 2");
-            }
-            game.Run("tap Brother");
         }
 
         static Station Spin => Station.Stations(StationType.Spin)[0];
@@ -69,11 +49,16 @@ namespace SheepShop.Tests
             Research(game);
             game.Run("quit");
 
+            // Kept through a start where Options is not opened, and set on the mixer from the start.
             game = Play.Start(folder);
-            game.Run("click OptionsButton");
-            Assert.Equal(0.3f, UnityEngine.Object.FindObjectOfType<Options>().musicSlider.value, 3);
+            Assert.False(Active(game, "Options"));
             Assert.Equal(-28f, Mixer("MusicVol"), 3);
             Assert.Equal(-80f, Mixer("FxVol"));
+            game.Run("quit");
+
+            game = Play.Start(folder);
+            game.Run("click OptionsButton");
+            Assert.Equal((0.3f, 0f), (Options.musicSlider.value, Options.fxSlider.value));
             Assert.NotEqual(GameManager.Instance.Settings.StartingCoins, GameManager.Instance.Coins);
 
             Assert.Contains("The game has quit.", game.Run("click ResetProgress"));
@@ -91,7 +76,7 @@ namespace SheepShop.Tests
             var game = Play.Start();
             GameStats.Set("de_woolshorts", 3);
             Research(game);
-            ProduceAndSell(game);
+            MakeAndSell(game);
             Assert.Contains("PLEASE RATE US", game.Run("show RateWindow"));
 
             Assert.Contains("Open URL: market://details?id=com.Belrifen.LorlaRa", game.Run("click Rate"));
@@ -105,12 +90,12 @@ namespace SheepShop.Tests
         {
             var game = Play.Start();
             Research(game);
-            ProduceAndSell(game);
+            MakeAndSell(game);
             Assert.Equal(1, GameStats.GetInt("de_woolsocks"));
             Assert.Contains("not active", game.Run("show RateWindow"));
 
             GameStats.Set("de_woolshorts", 3);
-            ProduceAndSell(game);
+            MakeAndSell(game);
             Assert.Contains("PLEASE RATE US", game.Run("show RateWindow"));
             game.Run("click Later");
             Assert.Contains("not active", game.Run("show RateWindow"));
@@ -144,7 +129,7 @@ namespace SheepShop.Tests
             Assert.Equal(before, (gm.Coins, gm.Buttons, gm.Wool, gm.ProductionQueue.Count, Station.Stations(StationType.Research)[0].GetWorker().Wps));
             Assert.True(Designer.instance.GetDesign("de_woolsocks").Researched);
             Assert.True(Spin.IsWorking());
-            Assert.InRange(Spin.GetCurrentTaps(), taps - 1, taps);
+            Assert.Equal(taps, Spin.GetCurrentTaps());
         }
 
         [Fact]
@@ -222,7 +207,7 @@ namespace SheepShop.Tests
 
             game = Play.Start(folder);
             Assert.Equal(xp, GameManager.Instance.Xp);
-            ProduceAndSell(game);
+            MakeAndSell(game);
             Assert.True(GameManager.Instance.Xp > xp);
         }
 
@@ -233,7 +218,8 @@ namespace SheepShop.Tests
             game.Run("drag 20 0");
             Assert.True(CamPos.x < -0.5f && CamPos.y == 0);
             game.Run("pinch 1.1");
-            Assert.InRange(Camera.main.orthographicSize, 1.5f, 5.5f);
+            // From 6, 30 px more between the fingers at zoomSpeed 2 over 0.05 s frames.
+            Assert.Equal(6 - 30 * 2 * 0.05f, Camera.main.orthographicSize, 3);
 
             game = Play.Start(null, true);
             game.Run("wait 1");
