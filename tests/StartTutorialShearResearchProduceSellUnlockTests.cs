@@ -46,9 +46,9 @@ namespace SheepShop.Tests
             // The rest as the README plays it: the first save comes with the end.
             s += level + Run(game, "click LevelUp", "click CloseCharacters", "wait 1", "tap Grandpa", "click de_woolsocks", "click CloseDesigner") + Sock(game);
             s += Run(game, "wait 2", "tap Sheep1", "wait 3", "tap Sheep1Level", "click BuyWoolSheep", "click CloseShop", "wait 1", "tap Sheep1", "wait 3");
-            s += Run(game, "click DesignerButton", "click de_woolsocks", "click CloseDesigner") + Sock(game) + Run(game, "wait 2", "click CharactersButton");
+            s += MakeAndSell(game) + Run(game, "wait 2", "click CharactersButton");
             foreach (var w in new[] { "Mum", "Dad", "Grandma", "MC" }) s += Run(game, "click Select" + w, "click LevelUp");
-            s += Run(game, "click CloseCharacters", "wait 1", "click DesignerButton", "click de_woolsocks", "click CloseDesigner") + Sock(game);
+            s += Run(game, "click CloseCharacters", "wait 1") + MakeAndSell(game);
             int end = s.IndexOf("Starting tutorial complete.");
             Assert.True(end >= 0);
             Assert.True(s.IndexOf("Game progress saved") > end);
