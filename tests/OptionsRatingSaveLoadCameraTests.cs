@@ -208,7 +208,8 @@ namespace SheepShop.Tests
             game = Play.Start(folder);
             Assert.Equal(xp, GameManager.Instance.Xp);
             MakeAndSell(game);
-            Assert.True(GameManager.Instance.Xp > xp);
+            // The sale, Tiny Tapper and First Sale.
+            Assert.Equal(xp + 5 + 10 + 10, GameManager.Instance.Xp);
         }
 
         [Fact]
