@@ -21,7 +21,7 @@ namespace SheepShop.Tests
         }
 
         // Edits the save as the game reads and writes it (the checksum does not cover what a test changes, unless meant).
-        static void EditSave(Action<ProgressSave> edit)
+        internal static void EditSave(Action<ProgressSave> edit)
         {
             ProgressSave save = new GamePersistence().LoadGameData();
             edit(save);
@@ -130,6 +130,13 @@ namespace SheepShop.Tests
             Assert.True(Designer.instance.GetDesign("de_woolsocks").Researched);
             Assert.True(Spin.IsWorking());
             Assert.Equal(taps, Spin.GetCurrentTaps());
+
+            // Paused, then ended by the system with no frame between.
+            game.Run("tap Grandpa");
+            taps = Spin.GetCurrentTaps();
+            Engine.SendApplicationPause(true);
+            game = Play.Start(folder);
+            Assert.Equal(taps, Spin.GetCurrentTaps());
         }
 
         [Fact]
@@ -145,6 +152,15 @@ namespace SheepShop.Tests
             Assert.Contains("failed checksum", game.StartOutput);
             var gm = GameManager.Instance;
             Assert.Equal((gm.Settings.StartingCoins, gm.Settings.StartingButtons), (gm.Coins, gm.Buttons));
+            Assert.False(Designer.instance.GetDesign("de_woolsocks").Researched);
+
+            // A save cut short, as when the app ends while writing it.
+            Research(game);
+            game.Run("quit");
+            string path = Path.Combine(folder, "Core", "game_progress.shpp");
+            File.WriteAllBytes(path, File.ReadAllBytes(path)[..100]);
+            game = Play.Start(folder);
+            Assert.Contains("Game failed to load", game.StartOutput);
             Assert.False(Designer.instance.GetDesign("de_woolsocks").Researched);
         }
 

@@ -79,6 +79,33 @@ namespace SheepShop.Tests
             Assert.Equal(coins, GameManager.Instance.Coins);
             Assert.Equal(0, AchievementManager.instance.GetValue(AchievementValues.OrderShipped));
             Assert.StartsWith("New Order Arrived!", UTNotifications.Manager.Instance.Scheduled[1]);
+
+            // Skipping the wait costs the buttons the window shows.
+            g.Run("tap OrderBox");
+            int buttons = GameManager.Instance.Buttons, price = int.Parse(Regex.Match(g.Run("show Orders"), @"buttonPrice: (\d+)").Groups[1].Value);
+            g.Run("click SkipWait");
+            Assert.Equal(buttons - price, GameManager.Instance.Buttons);
+        }
+
+        [Fact]
+        public void OrderWithEveryItemMadeDoesNotRunOut()
+        {
+            string folder = Play.NewFolder();
+            var g = UnderwearSold(folder);
+            Run(g, "wait 31", "tap OrderBox", "click StartOrder");
+            // The last item comes in as the time runs out.
+            Order.amountMade = Order.amountNeeded - 1;
+            Order.timeRemaining = 0.1f;
+            Orders.instance.AddToOrder();
+            g.Run("wait 1");
+            Assert.True(Order != null && Order.completed);
+
+            // Away for longer than the order's time.
+            g.Run("quit");
+            OptionsRatingSaveLoadCameraTests.EditSave(s => s.dateTime = s.dateTime.AddHours(-1));
+            g = Play.Start(folder);
+            g.Run("wait 1");
+            Assert.True(Order != null && Order.completed);
         }
 
         [Fact]

@@ -127,6 +127,7 @@ namespace Lorlara
             if (GameManager.Instance.Persistence.Save.forceAllClothingUnlocks || string.IsNullOrEmpty(unlockCondition))
             {
                 Unlock();
+                return;
             }
 
             if (GameStats.ContainsInt(unlockCondition))

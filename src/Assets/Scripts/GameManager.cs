@@ -504,6 +504,8 @@ namespace Lorlara
             isPaused = true;
             Debug.Log("!! Pausing Game");
             SaveGame();
+            // no frames run while the app is paused, so write the save now rather than in the save routine
+            if (saveIsDirty) persistence.SaveGameData();
         }
 
         /// <summary>
@@ -752,7 +754,7 @@ namespace Lorlara
                 default:
                     break;
             }
-            int newCount = woolStore + countToAdd > maxWool ? maxWool - woolStore : countToAdd;
+            int newCount = woolStore + countToAdd > maxWool ? Mathf.Max(maxWool - woolStore, 0) : countToAdd;
             return newCount;
         }
 

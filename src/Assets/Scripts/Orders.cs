@@ -106,7 +106,7 @@ public class Orders : MonoBehaviour
             {
                 timeText.text = "" + NumberDisplay.GetTimeFormat(activeOrder.timeRemaining, activeOrder.timeRemaining < 60);
                 activeOrder.timeRemaining -= Time.deltaTime;
-                if (activeOrder.timeRemaining <= 0)
+                if (activeOrder.timeRemaining <= 0 && CanAddToOrder())
                 {
                     FailOrder();
                 }
@@ -134,10 +134,9 @@ public class Orders : MonoBehaviour
         {
             float timeOver = activeOrder.timeRemaining;
             activeOrder.timeRemaining -= timeToAdd;
-            if (activeOrder.timeRemaining <= 0)
+            if (activeOrder.timeRemaining <= 0 && CanAddToOrder())
             {
-                RemoveActiveOrderAndStartTimer();
-                timeUntilNextOrder -= timeToAdd - timeOver;
+                RemoveActiveOrderAndStartTimer(GetNextOrderTime() - (timeToAdd - timeOver));
             }
         }
         else
@@ -493,10 +492,9 @@ public class Orders : MonoBehaviour
                 AudioManager.instance.PlayTapSound();
                 if (GameManager.Instance.HasButtons(buttonsToSkip))
                 {
+                    GameManager.Instance.SpendButtons(buttonsToSkip);
                     timeUntilNextOrder -= timeUntilNextOrder;
                     BuildUi();
-
-                    GameManager.Instance.SpendButtons(buttonsToSkip);
 
                     AudioManager.instance.PlaySound(FxClips.SaleComplete);
                     DelaySave();

@@ -45,7 +45,9 @@ namespace Lorlara
 			}
 			CurrentDesign = null;
 			this.StopAllCoroutines();
+			ForceRemoveTapPromptFx();
 			working = false;
+			isWaitingForWork = false;
 			activeWorker.StopTalking();
 			activeWorker.FinishWork();
 			StopPlayingAudio();
@@ -548,7 +550,7 @@ namespace Lorlara
 
 		protected bool IsIdle()
 		{
-			if (activeWorker != null && working == false)
+			if (activeWorker != null && working == false && !isWaitingForWork)
 			{
 				return true;
 			}

@@ -91,7 +91,7 @@ namespace Lorlara
             {
                 count = activeCards.Count;
             }
-            for (int i = activeCards.Count - (count+1); i < activeCards.Count; i++)
+            for (int i = activeCards.Count - 1; count > 0; i--, count--)
             {
                 AchievementCardEditor temp = activeCards[i];
                 activeCards.Remove(temp);
@@ -107,7 +107,7 @@ namespace Lorlara
             }
             if (achievements.Count < activeCards.Count)
             {
-                RemoveCards(achievements.Count - activeCards.Count);
+                RemoveCards(activeCards.Count - achievements.Count);
             }
             for (int i = 0; i < achievements.Count; i++)
             {
@@ -239,7 +239,7 @@ namespace Lorlara
             }
             for (int i = 0; i < achievements.Count; i++)
             {
-                if (achievements[i] == null || achievements[i].data == null) { return; }
+                if (achievements[i] == null || achievements[i].data == null) { continue; }
                 if (achievements[i].data.targetKey == key)
                 {
                     achievements[i].curValue = newValue;

@@ -86,6 +86,7 @@ public class AdMobAdManager : MonoBehaviour
     public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
         Debug.Log("ADS -- Ad failed to load: " + args.Message);
+        UnityMainThreadDispatcher.Instance().Enqueue(() => { Invoke("RequestRewardBasedVideo", cooldownTime); });
     }
 
     public void HandleRewardBasedVideoOpened(object sender, System.EventArgs args)

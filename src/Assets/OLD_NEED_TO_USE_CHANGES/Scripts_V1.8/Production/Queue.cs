@@ -34,6 +34,7 @@ namespace Lorlara {
         private string savename;
         private bool primedForRemove;
         private WaitForSeconds wait;
+        private Coroutine removeTimer;
         private bool unlocked;
 
         public bool IsUnlocked { get { return unlocked; } }
@@ -147,12 +148,12 @@ namespace Lorlara {
                 RemoveItemFromQueue();
                 deleteIcon.enabled = false;
                 primedForRemove = false;
-                StopCoroutine(RemoveTimer());
+                StopCoroutine(removeTimer);
             }
             else {
                 primedForRemove = true;
                 deleteIcon.enabled = true;
-                StartCoroutine(RemoveTimer());
+                removeTimer = StartCoroutine(RemoveTimer());
             }
         }
 

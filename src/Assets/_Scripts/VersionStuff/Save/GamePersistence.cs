@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.IO;
@@ -78,7 +80,7 @@ namespace Lorlara
             formatter.Serialize(file, save);
             file.Close();
 
-            activeSave.checksum = GenerateChecksum(save);
+            activeSave.checksum = GenerateChecksum(activeSave);
             formatter = new BinaryFormatter();
             file = File.Create(activeFilePath);
             formatter.Serialize(file, activeSave);
@@ -95,13 +97,27 @@ namespace Lorlara
             }
 
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveBinder();
             FileStream file = File.Open(filePath, FileMode.Open);
-            ProgressSave progress = (ProgressSave)formatter.Deserialize(file);
-            file.Close();
+            ProgressSave progress;
+            try
+            {
+                progress = (ProgressSave)formatter.Deserialize(file);
+            }
+            catch (SerializationException ex)
+            {
+                Debug.LogError("Game failed to load: " + ex.Message);
+                return save;
+            }
+            finally
+            {
+                file.Close();
+            }
 
             bool loadedActivesCorrectly = true;
             ActiveProgressSave activeProgress = new ActiveProgressSave();
             formatter = new BinaryFormatter();
+            formatter.Binder = new SaveBinder();
             file = File.Open(activeFilePath, FileMode.Open);
             try
             {
@@ -266,6 +282,31 @@ namespace Lorlara
             Byte[] originalBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(combinedString));
 
             return Encoding.UTF8.GetString(originalBytes);
+        }
+
+        // Lets a save file hold only the types a save is made of: the game's own, their lists and dictionaries, and plain values.
+        private class SaveBinder : SerializationBinder
+        {
+            private static readonly Type[] collections = { typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>), Type.GetType("System.Collections.Generic.GenericEqualityComparer`1") };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !Allowed(type))
+                {
+                    throw new SerializationException("'" + typeName + "' is not a save type");
+                }
+                return type;
+            }
+
+            private static bool Allowed(Type type)
+            {
+                if (type.IsGenericType)
+                {
+                    return Array.IndexOf(collections, type.GetGenericTypeDefinition()) >= 0 && Array.TrueForAll(type.GetGenericArguments(), Allowed);
+                }
+                return type.IsPrimitive || type == typeof(string) || type.Assembly == typeof(ProgressSave).Assembly;
+            }
         }
     }
 }
