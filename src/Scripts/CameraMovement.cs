@@ -28,7 +28,7 @@ namespace Lorlara
         {
             originalMovSpeed = movementSpeed;
             instance = this;
-            if (scaleSpeedWithZoom)
+            if (scaleSpeedWithZoom && pinchAndZoom != null)
             {
                 movementSpeed = Mathf.Clamp(movementSpeed, pinchAndZoom.minCameraSize, pinchAndZoom.maxCameraSize);
             }

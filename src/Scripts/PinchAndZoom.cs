@@ -100,6 +100,7 @@ namespace Lorlara
             startZoom = cam.orthographicSize;
             targetZoom = newTargetZoom;
             zoomTime = newZoomTime;
+            lerpRange = 0;
             isZoomingToTarget = true;
 
             enableTouchInput = false;

@@ -64,6 +64,7 @@ namespace Lorlara
         }
         public void SetSprite(Sprite sprite)
         {
+            Init();
             mask.sprite = sprite;
         }
         public void CleanUp()

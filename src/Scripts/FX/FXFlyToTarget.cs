@@ -155,7 +155,7 @@ namespace Lorlara.FX
 
             bool hitTarget = false;
             float trueFlyDelay = slowArrival ? flyDelay : Mathf.Min(flyDelay, 0.75f / activeSprites);
-            while (t < flyTime + (trueFlyDelay * sprites.Length))
+            while (t < flyTime + (trueFlyDelay * activeSprites))
             {
                 t += Time.deltaTime;
 

@@ -89,6 +89,12 @@ namespace Lorlara {
                         camMovement.enableTouchInput = true;
 
                         break;
+
+                    case TouchPhase.Canceled:
+                        primedObject[touch.fingerId] = null;
+                        camMovement.enableTouchInput = true;
+
+                        break;
                 }
             }
         }

@@ -4,6 +4,7 @@ namespace Lorlara.Sprites {
     public class LayeredSprite : SimpleSprite {
         [SerializeField]
         float layerScale = 0.4f;
+        [SerializeField]
         SpriteType spriteType;
         SpriteRenderer secondLayer;
 

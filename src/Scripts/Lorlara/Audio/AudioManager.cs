@@ -88,7 +88,7 @@ namespace Lorlara
                     }
                     else
                     {
-                        StartCoroutine(PlayFx(audioFx[i].clips[rnd], new WaitForSeconds(audioFx[i].clips[rnd].length), vol, pitch));
+                        StartCoroutine(PlayFx(audioFx[i].clips[rnd], new WaitForSeconds(audioFx[i].clips[rnd].length / pitch), vol, pitch));
                     }
                 }
             }
@@ -222,6 +222,7 @@ namespace Lorlara
             clips = Clips;
         }
     }
+    [System.Serializable]
     public class MusicInfo
     {
         public MusicClips clipName;

@@ -51,7 +51,7 @@ namespace Lorlara.FX {
         public static T CallFX<T>(FXID requestedFxId, Vector3 position = default, Transform parent = null) where T : FXAnim {
             var anim = instance.InternalCallFX<T>(requestedFxId, position, parent);
 
-            if (anim.GetType() != typeof(T)) {
+            if (anim != null && anim.GetType() != typeof(T)) {
                 Debug.LogError("FX is Type " + anim.GetType() + " but " + typeof(T) + " was requested", instance.gameObject);
                 return null;
             }

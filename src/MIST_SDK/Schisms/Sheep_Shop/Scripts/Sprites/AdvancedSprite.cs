@@ -8,7 +8,7 @@ namespace Lorlara.Sprites
     {
         [SerializeField] protected Sprite[] defaultStateSecondLayer = null;
 
-        private SpriteType spriteType;
+        [SerializeField] private SpriteType spriteType;
 
         [SerializeField] private SpriteStage[] customStates = null;
 
@@ -78,7 +78,7 @@ namespace Lorlara.Sprites
             if (state == SpriteState.Normal)
             {
                 Animate(defaultState);
-                if( defaultStateSecondLayer.Length > 0)
+                if( defaultStateSecondLayer.Length > 0 && secondLayer)
                 {
                     Animate(defaultStateSecondLayer, secondLayer);
                 }

@@ -44,17 +44,17 @@ namespace Lorlara.Sprites
 
         protected override void Setup()
         {
-            waitForAnimationSpeed = new WaitForSeconds(animateSpeed);
-            waitStartDelay = new WaitForSeconds(Random.Range(0f, startDelay * 100f)/100);
-            waitForOffset = new WaitForSeconds(Random.Range((animateSpeed * 0.2f * 100f), animateSpeed * 100f)/100);
-            
-            base.Setup();
-
             if (animateSpeed < 0.001f)
             {
                 Debug.LogWarning("Animate Speed is too short on this sprite.");
                 animateSpeed = 0.001f;
             }
+
+            waitForAnimationSpeed = new WaitForSeconds(animateSpeed);
+            waitStartDelay = new WaitForSeconds(Random.Range(0f, startDelay * 100f)/100);
+            waitForOffset = new WaitForSeconds(Random.Range((animateSpeed * 0.2f * 100f), animateSpeed * 100f)/100);
+            
+            base.Setup();
 
         }
 
@@ -98,7 +98,6 @@ namespace Lorlara.Sprites
             }
             else
             {
-                startDelay = 0;
                 if (secondLayerCoroutine != null)
                 {
                     layer.sprite = null;
@@ -155,7 +154,7 @@ namespace Lorlara.Sprites
             while (true)
             {
                 yield return waitForAnimationSpeed;
-                if (index == 0 && startDelay > 0)
+                if (index == 0 && startDelay > 0 && layer == baseLayer)
                 {
                     yield return waitStartDelay;
                 }
