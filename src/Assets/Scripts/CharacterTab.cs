@@ -388,11 +388,11 @@ namespace Lorlara {
             long coinCost = activeCharacter.LevelUpCost;
             if (GameManager.Instance.HasCoins(coinCost)) {
                 activeCharacter.LevelUp();
-                LoadCharacter(activeCharacter);
                 activeCharacter.charcterInstane.UpdateWorkStats(activeCharacter.Wps, activeCharacter.PriceIncrease, activeCharacter.level);
                 GameStats.Set("character_" + activeCharacter.characterType, activeCharacter.level);
                 UpdateLevelAchievements();
                 GameManager.Instance.SpendCoins(coinCost);
+                LoadCharacter(activeCharacter);
             }
         }
 
@@ -400,11 +400,11 @@ namespace Lorlara {
             int buttonCost = GameManager.Instance.CoinstoButtons(activeCharacter.LevelUp10TimesButtonsCost, true);
             if (GameManager.Instance.HasButtons(buttonCost)) {
                 activeCharacter.LevelUp10Times();
-                LoadCharacter(activeCharacter);
                 activeCharacter.charcterInstane.UpdateWorkStats(activeCharacter.Wps, activeCharacter.PriceIncrease, activeCharacter.level);
                 GameStats.Set("character_" + activeCharacter.characterType, activeCharacter.level);
                 UpdateLevelAchievements();
                 GameManager.Instance.SpendButtons(buttonCost);
+                LoadCharacter(activeCharacter);
             }
         }
 
@@ -666,32 +666,32 @@ namespace Lorlara {
             get {
                 switch (characterType) {
                     case CharacterType.Granddad:
-                        if (level >= grandpaData.dataArray.Length - 2) {
+                        if (level >= grandpaData.dataArray.Length - 1) {
                             return grandpaData.dataArray[level].Speed;
                         }
                         return grandpaData.dataArray[level + 1].Speed;
                     case CharacterType.Dad:
-                        if (level >= dadData.dataArray.Length - 2) {
+                        if (level >= dadData.dataArray.Length - 1) {
                             return dadData.dataArray[level].Speed;
                         }
                         return dadData.dataArray[level + 1].Speed;
                     case CharacterType.Grandma:
-                        if (level >= grandmaData.dataArray.Length - 2) {
+                        if (level >= grandmaData.dataArray.Length - 1) {
                             return grandmaData.dataArray[level].Speed;
                         }
                         return grandmaData.dataArray[level + 1].Speed;
                     case CharacterType.MC:
-                        if (level >= mcData.dataArray.Length - 2) {
+                        if (level >= mcData.dataArray.Length - 1) {
                             return mcData.dataArray[level].Speed;
                         }
                         return mcData.dataArray[level + 1].Speed;
                     case CharacterType.Mum:
-                        if (level >= mumData.dataArray.Length - 2) {
+                        if (level >= mumData.dataArray.Length - 1) {
                             return mumData.dataArray[level].Speed;
                         }
                         return mumData.dataArray[level + 1].Speed;
                     case CharacterType.Brother:
-                        if (level >= brotherData.dataArray.Length - 2) {
+                        if (level >= brotherData.dataArray.Length - 1) {
                             return brotherData.dataArray[level].Speed;
                         }
                         return brotherData.dataArray[level + 1].Speed;
@@ -731,32 +731,32 @@ namespace Lorlara {
             get {
                 switch (characterType) {
                     case CharacterType.Granddad:
-                        if (level >= grandpaData.dataArray.Length - 2) {
+                        if (level >= grandpaData.dataArray.Length - 1) {
                             return grandpaData.dataArray[level].Quality;
                         }
                         return grandpaData.dataArray[level + 1].Quality;
                     case CharacterType.Dad:
-                        if (level >= dadData.dataArray.Length - 2) {
+                        if (level >= dadData.dataArray.Length - 1) {
                             return dadData.dataArray[level].Quality;
                         }
                         return dadData.dataArray[level + 1].Quality;
                     case CharacterType.Grandma:
-                        if (level >= grandmaData.dataArray.Length - 2) {
+                        if (level >= grandmaData.dataArray.Length - 1) {
                             return grandmaData.dataArray[level].Quality;
                         }
                         return grandmaData.dataArray[level + 1].Quality;
                     case CharacterType.MC:
-                        if (level >= mcData.dataArray.Length - 2) {
+                        if (level >= mcData.dataArray.Length - 1) {
                             return mcData.dataArray[level].Quality;
                         }
                         return mcData.dataArray[level + 1].Quality;
                     case CharacterType.Mum:
-                        if (level >= mumData.dataArray.Length - 2) {
+                        if (level >= mumData.dataArray.Length - 1) {
                             return mumData.dataArray[level].Quality;
                         }
                         return mumData.dataArray[level + 1].Quality;
                     case CharacterType.Brother:
-                        if (level >= brotherData.dataArray.Length - 2) {
+                        if (level >= brotherData.dataArray.Length - 1) {
                             return brotherData.dataArray[level].Quality;
                         }
                         return brotherData.dataArray[level + 1].Quality;

@@ -131,7 +131,7 @@ public class DecorationUI : MonoBehaviour
             GameManager.Instance.SpendCoins(dec.coinPrice);
             DecorationManager.instance.OpenDecorationLocation(locationId);
         }
-        else if (GameManager.Instance.HasButtons(dec.buttonPrice))
+        else if (dec.buttonPrice > 0 && GameManager.Instance.HasButtons(dec.buttonPrice))
         {
             AudioManager.instance.PlaySound(FxClips.SaleComplete, 0, 1, 1);
             AudioManager.instance.PlaySound(FxClips.Click, 0, 1, 1);

@@ -52,6 +52,7 @@ namespace Lorlara.Alerts
         {
             bubble.enabled = false;
             speech.enabled = false;
+            overlaySpeech.gameObject.SetActive(false);
             StopAllCoroutines();
             on = false;
         }

@@ -134,9 +134,9 @@ namespace Lorlara
         {
             if (tappedCoroutine != null)
             {
-                StopCoroutine(tappedCoroutine);
+                GameManager.Instance.StopCoroutine(tappedCoroutine);
             }
-            tappedCoroutine = StartCoroutine(HideLvlIcon());
+            tappedCoroutine = GameManager.Instance.StartCoroutine(HideLvlIcon());
         }
 
         IEnumerator HideLvlIcon()

@@ -126,7 +126,7 @@ namespace Lorlara
 
                 float progress = UCurve.Ease(curve, t / animTime);
 
-                rectTrans.localScale = Vector2.Lerp(startScale, endScale, progress);
+                rectTrans.localScale = Vector3.Lerp(startScale, endScale, progress);
 
                 if (!gameObject.activeSelf)
                     yield break;

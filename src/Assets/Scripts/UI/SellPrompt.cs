@@ -99,7 +99,7 @@ namespace Lorlara.UI
             for (int i = 0; i < count; i++)
             {
                 sprites[i].transform.localPosition = Vector3.zero + new Vector3(Random.Range(-offset, offset), Random.Range(-offset, offset), 0);
-                sprites[i].transform.eulerAngles += new Vector3(0, 0, Random.Range(-rot, rot));
+                sprites[i].transform.eulerAngles = new Vector3(0, 0, Random.Range(-rot, rot));
             }
         }
         #endregion

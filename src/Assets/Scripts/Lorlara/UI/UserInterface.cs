@@ -284,7 +284,7 @@ namespace Lorlara.UI
             }
 
             //Last Level.
-            currentLevel = 0;
+            currentLevel = levels.dataArray.Length - 1;
             groundXp = 0;
             targetXp = 0;
         }
@@ -563,8 +563,11 @@ namespace Lorlara.UI
 
             Debug.LogWarning("disable social media due to runtime error.");
 
-            StartCoroutine(PurchaseNotifcation());
+            if (purchaseNotification != null) { StopCoroutine(purchaseNotification); }
+            purchaseNotification = StartCoroutine(PurchaseNotifcation());
         }
+
+        private Coroutine purchaseNotification;
 
         private IEnumerator PurchaseNotifcation()
         {
@@ -611,7 +614,7 @@ namespace Lorlara.UI
             }
 
             GameSettings settings = GameManager.Instance.Settings;
-            Color newTextColour = (displayedCoins < GameManager.Instance.Coins) ? settings.NegativeCoinTextColour : settings.PositiveCoinTextColour;
+            Color newTextColour = (displayedCoins > GameManager.Instance.Coins) ? settings.NegativeCoinTextColour : settings.PositiveCoinTextColour;
 
             LoadCoins(settings.CoinLoadTime, 1.1f, displayedCoins, GameManager.Instance.Coins, settings.DefualtCoinTextColour, newTextColour);
         }
@@ -657,7 +660,7 @@ namespace Lorlara.UI
 
                 window.transform.localScale = Vector3.Lerp(scaleFactor, scaleFactor * newScaleFactor, coinsWindowScaleCurve.Evaluate(impactProgress));
 
-                if (currencyCount + roughCurrencyPerStep > toCoins || currencyCount + roughCurrencyPerStep < 0)
+                if ((roughCurrencyPerStep > 0 ? currencyCount + roughCurrencyPerStep > toCoins : currencyCount + roughCurrencyPerStep < toCoins) || currencyCount + roughCurrencyPerStep < 0)
                 {
                     currencyCount = toCoins;
                 }

@@ -17,7 +17,7 @@ public class ImageColLerp : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Color lerpedColor = Color.Lerp(lerpColor2, lerpColor, Mathf.PingPong(Time.time, time));
+        Color lerpedColor = Color.Lerp(lerpColor2, lerpColor, Mathf.PingPong(Time.time / time, 1));
 
         text.color = lerpedColor;
     }

@@ -17,6 +17,10 @@ namespace Lorlara.UI
         {
             timer = new WaitForSeconds(timeBetweenFrameChanges);
             originalAngle = transform.eulerAngles;
+        }
+
+        private void OnEnable()
+        {
             StartCoroutine(Loop());
         }
 
