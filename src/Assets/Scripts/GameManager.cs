@@ -505,7 +505,7 @@ namespace Lorlara
             Debug.Log("!! Pausing Game");
             SaveGame();
             // no frames run while the app is paused, so write the save now rather than in the save routine
-            if (saveIsDirty) persistence.SaveGameData();
+            if (saveIsDirty) { saveIsDirty = false; persistence.SaveGameData(); }
         }
 
         /// <summary>
