@@ -550,7 +550,7 @@ namespace Lorlara
 
 		protected bool IsIdle()
 		{
-			if (activeWorker != null && working == false && !isWaitingForWork)
+			if (activeWorker != null && !IsWorking())
 			{
 				return true;
 			}
