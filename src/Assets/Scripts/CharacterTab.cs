@@ -110,13 +110,13 @@ namespace Lorlara {
         }
 
         public List<string> SaveInventory() {
-            List<string> items = new List<string>();
+            List<string> itemIds = new List<string>();
 
             foreach (var item in inventory) {
-                items.Add(item.id);
+                itemIds.Add(item.id);
             }
 
-            return items;
+            return itemIds;
         }
         /// <summary>
         /// Adds a boost item to inventory
@@ -131,16 +131,16 @@ namespace Lorlara {
         }
 
         public void OpenInventory() {
-            bool first = false;
+            bool pastFirst = false;
 
             AudioManager.instance.PlaySound(FxClips.Click, 0, 1, 1);
 
             // Remove all instantied items
             foreach (Transform item in inventoryContent) {
-                if (first) {
+                if (pastFirst) {
                     Destroy(item.gameObject);
                 } else {
-                    first = true;
+                    pastFirst = true;
                 }
             }
 
@@ -301,7 +301,7 @@ namespace Lorlara {
         /// <param name="character"></param>
         public void LoadCharacter(Character character) {
 
-            var changed = activeCharacter == character;
+            var sameCharacter = activeCharacter == character;
 
             activeCharacter = character;
 
@@ -334,7 +334,7 @@ namespace Lorlara {
             }
 
             if (!firstSelection) {
-                PlaySelectSound(character.selectSound, !changed);
+                PlaySelectSound(character.selectSound, !sameCharacter);
             }
             firstSelection = false;
 
@@ -559,77 +559,77 @@ namespace Lorlara {
 
                 switch (characterType) {
                     case CharacterType.Granddad:
-                        long a = grandpaData.dataArray[level].Cost;
-                        a = a + grandpaData.dataArray[level + 1].Cost;
-                        a = a + grandpaData.dataArray[level + 2].Cost;
-                        a = a + grandpaData.dataArray[level + 3].Cost;
-                        a = a + grandpaData.dataArray[level + 4].Cost;
-                        a = a + grandpaData.dataArray[level + 5].Cost;
-                        a = a + grandpaData.dataArray[level + 6].Cost;
-                        a = a + grandpaData.dataArray[level + 7].Cost;
-                        a = a + grandpaData.dataArray[level + 8].Cost;
-                        a = a + grandpaData.dataArray[level + 9].Cost;
-                        return a;
+                        long granddadCost = grandpaData.dataArray[level].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 1].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 2].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 3].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 4].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 5].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 6].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 7].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 8].Cost;
+                        granddadCost = granddadCost + grandpaData.dataArray[level + 9].Cost;
+                        return granddadCost;
                     case CharacterType.Dad:
-                        long b = dadData.dataArray[level].Cost;
-                        b = b + dadData.dataArray[level + 1].Cost;
-                        b = b + dadData.dataArray[level + 2].Cost;
-                        b = b + dadData.dataArray[level + 3].Cost;
-                        b = b + dadData.dataArray[level + 4].Cost;
-                        b = b + dadData.dataArray[level + 5].Cost;
-                        b = b + dadData.dataArray[level + 6].Cost;
-                        b = b + dadData.dataArray[level + 7].Cost;
-                        b = b + dadData.dataArray[level + 8].Cost;
-                        b = b + dadData.dataArray[level + 9].Cost;
-                        return b;
+                        long dadCost = dadData.dataArray[level].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 1].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 2].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 3].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 4].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 5].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 6].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 7].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 8].Cost;
+                        dadCost = dadCost + dadData.dataArray[level + 9].Cost;
+                        return dadCost;
                     case CharacterType.Grandma:
-                        long c = grandmaData.dataArray[level].Cost;
-                        c = c + grandmaData.dataArray[level + 1].Cost;
-                        c = c + grandmaData.dataArray[level + 2].Cost;
-                        c = c + grandmaData.dataArray[level + 3].Cost;
-                        c = c + grandmaData.dataArray[level + 4].Cost;
-                        c = c + grandmaData.dataArray[level + 5].Cost;
-                        c = c + grandmaData.dataArray[level + 6].Cost;
-                        c = c + grandmaData.dataArray[level + 7].Cost;
-                        c = c + grandmaData.dataArray[level + 8].Cost;
-                        c = c + grandmaData.dataArray[level + 9].Cost;
-                        return c;
+                        long grandmaCost = grandmaData.dataArray[level].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 1].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 2].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 3].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 4].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 5].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 6].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 7].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 8].Cost;
+                        grandmaCost = grandmaCost + grandmaData.dataArray[level + 9].Cost;
+                        return grandmaCost;
                     case CharacterType.MC:
-                        long d = mcData.dataArray[level].Cost;
-                        d = d + mcData.dataArray[level + 1].Cost;
-                        d = d + mcData.dataArray[level + 2].Cost;
-                        d = d + mcData.dataArray[level + 3].Cost;
-                        d = d + mcData.dataArray[level + 4].Cost;
-                        d = d + mcData.dataArray[level + 5].Cost;
-                        d = d + mcData.dataArray[level + 6].Cost;
-                        d = d + mcData.dataArray[level + 7].Cost;
-                        d = d + mcData.dataArray[level + 8].Cost;
-                        d = d + mcData.dataArray[level + 9].Cost;
-                        return d;
+                        long mcCost = mcData.dataArray[level].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 1].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 2].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 3].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 4].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 5].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 6].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 7].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 8].Cost;
+                        mcCost = mcCost + mcData.dataArray[level + 9].Cost;
+                        return mcCost;
                     case CharacterType.Mum:
-                        long e = mumData.dataArray[level].Cost;
-                        e = e + mumData.dataArray[level + 1].Cost;
-                        e = e + mumData.dataArray[level + 2].Cost;
-                        e = e + mumData.dataArray[level + 3].Cost;
-                        e = e + mumData.dataArray[level + 4].Cost;
-                        e = e + mumData.dataArray[level + 5].Cost;
-                        e = e + mumData.dataArray[level + 6].Cost;
-                        e = e + mumData.dataArray[level + 7].Cost;
-                        e = e + mumData.dataArray[level + 8].Cost;
-                        e = e + mumData.dataArray[level + 9].Cost;
-                        return e;
+                        long mumCost = mumData.dataArray[level].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 1].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 2].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 3].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 4].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 5].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 6].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 7].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 8].Cost;
+                        mumCost = mumCost + mumData.dataArray[level + 9].Cost;
+                        return mumCost;
                     case CharacterType.Brother:
-                        long f = brotherData.dataArray[level].Cost;
-                        f = f + brotherData.dataArray[level + 1].Cost;
-                        f = f + brotherData.dataArray[level + 2].Cost;
-                        f = f + brotherData.dataArray[level + 3].Cost;
-                        f = f + brotherData.dataArray[level + 4].Cost;
-                        f = f + brotherData.dataArray[level + 5].Cost;
-                        f = f + brotherData.dataArray[level + 6].Cost;
-                        f = f + brotherData.dataArray[level + 7].Cost;
-                        f = f + brotherData.dataArray[level + 8].Cost;
-                        f = f + brotherData.dataArray[level + 9].Cost;
-                        return f;
+                        long brotherCost = brotherData.dataArray[level].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 1].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 2].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 3].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 4].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 5].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 6].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 7].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 8].Cost;
+                        brotherCost = brotherCost + brotherData.dataArray[level + 9].Cost;
+                        return brotherCost;
                     default:
                         break;
                 }
