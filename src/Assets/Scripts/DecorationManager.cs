@@ -331,11 +331,11 @@ public class DecorationManager : MonoBehaviour
 
 
 
-    IEnumerator AppearAnimation(GameObject item, bool sprite2 = false)
+    IEnumerator AppearAnimation(GameObject item, bool secondLayer = false)
     {
-        Vector3 op = item.transform.position;
+        Vector3 originalPosition = item.transform.position;
         SpriteRenderer sr = item.GetComponent<SpriteRenderer>();
-        if (!sprite2)
+        if (!secondLayer)
         {
             item.transform.position = new Vector3(item.transform.position.x,
                                                     item.transform.position.y + 1,
@@ -355,8 +355,8 @@ public class DecorationManager : MonoBehaviour
             t += Time.deltaTime;
             yield return null;
         }
-        item.transform.position = op;
-        if (sprite2)
+        item.transform.position = originalPosition;
+        if (secondLayer)
         {
             item.transform.localPosition = Vector3.zero;
         }
