@@ -48,11 +48,11 @@ namespace Lorlara
 
             if (data.Unlockconditions.Length >= 2)
             {
-                int num = 0;
-                if (int.TryParse(data.Unlockconditions[1], out num))
+                int conditionValue = 0;
+                if (int.TryParse(data.Unlockconditions[1], out conditionValue))
                 {
                     unlockCondition = data.Unlockconditions[0];
-                    unlockConditionValue = num;
+                    unlockConditionValue = conditionValue;
                 }
             }
             saveData.id = data.Id;
@@ -132,8 +132,8 @@ namespace Lorlara
 
             if (GameStats.ContainsInt(unlockCondition))
             {
-                int num = GameStats.GetInt(unlockCondition);
-                if (num >= unlockConditionValue)
+                int producedCount = GameStats.GetInt(unlockCondition);
+                if (producedCount >= unlockConditionValue)
                 {
                     Debug.Log("Unlocking: " + Title);
                     CallNewItem.instance.Call(Icon, Title);
@@ -141,22 +141,22 @@ namespace Lorlara
                 }
                 else if (ui)
                 {
-                    string text = "PRODUCE " + (unlockConditionValue - num) + " MORE " + DesignTitle(unlockCondition);
-                    if (text[text.Length - 1] != 's')
+                    string lockReason = "PRODUCE " + (unlockConditionValue - producedCount) + " MORE " + DesignTitle(unlockCondition);
+                    if (lockReason[lockReason.Length - 1] != 's')
                     {
-                        text += "s";
+                        lockReason += "s";
                     }
-                    ui.UpdateLockReason(text);
+                    ui.UpdateLockReason(lockReason);
                 }
             }
             else if (ui)
             {
-                string text2 = "PRODUCE " + unlockConditionValue + " MORE " + DesignTitle(unlockCondition);
-                if (text2[text2.Length - 1] != 's')
+                string lockReason = "PRODUCE " + unlockConditionValue + " MORE " + DesignTitle(unlockCondition);
+                if (lockReason[lockReason.Length - 1] != 's')
                 {
-                    text2 += "s";
+                    lockReason += "s";
                 }
-                ui.UpdateLockReason(text2);
+                ui.UpdateLockReason(lockReason);
             }
         }
 
@@ -201,12 +201,12 @@ namespace Lorlara
             level = GameStats.ContainsInt("level_" + Id) ? GameStats.GetInt("level_" + Id) : 0;
             int count = GameStats.GetInt(data.Id);
 
-            int number = count / GameManager.Instance.Settings.DesignsPerLevel;
-            if (number != level)
+            int levelFromCount = count / GameManager.Instance.Settings.DesignsPerLevel;
+            if (levelFromCount != level)
             {
-                NotificationsManager.instance.CallNotification(sprite, "Design leveled up to " + (number + 1) + "!");
+                NotificationsManager.instance.CallNotification(sprite, "Design leveled up to " + (levelFromCount + 1) + "!");
                 AudioManager.instance.PlaySound(FxClips.LevelUp_Item, 0, 1, 1);
-                level = number;
+                level = levelFromCount;
                 GameStats.Set("level_" + Id, level);
             }
         }
@@ -314,7 +314,7 @@ namespace Lorlara
         {
             get
             {
-                return (int)data.Range;
+                return data.Range;
             }
         }
 
