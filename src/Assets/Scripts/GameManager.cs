@@ -754,8 +754,7 @@ namespace Lorlara
                 default:
                     break;
             }
-            int newCount = woolStore + countToAdd > maxWool ? Mathf.Max(maxWool - woolStore, 0) : countToAdd;
-            return newCount;
+            return woolStore + countToAdd > maxWool ? Mathf.Max(maxWool - woolStore, 0) : countToAdd;
         }
 
         public bool HasCoins(long amount)
@@ -918,7 +917,7 @@ namespace Lorlara
             Station.ShowTapNotifications(StationType.Spin);
             userInterface.UpdateQueue(productionQueue);
             if (!dontCharge)
-                SpendWool(design.Design.WoolType, (int)design.Design.WoolCost);
+                SpendWool(design.Design.WoolType, design.Design.WoolCost);
         }
 
         public ActiveDesign RequestProductionItemFromQueue()
@@ -937,12 +936,12 @@ namespace Lorlara
             return design;
         }
 
-        public void RefundItemFromQueue(int designId)
+        public void RefundItemFromQueue(int queueIndex)
         {
 
-            if (productionQueue.Count > designId)
+            if (productionQueue.Count > queueIndex)
             {
-                productionQueue.RemoveAt(designId);
+                productionQueue.RemoveAt(queueIndex);
                 userInterface.UpdateQueue(productionQueue);
                 designer.RefreshDesigner();
             }
