@@ -24,21 +24,21 @@ namespace Lorlara
 
         void Update()
         {
-            float fwd = Mathf.Lerp(minMusicVol, maxMusicVol, musicVol);
-            float strafe = Mathf.Lerp(minFxVol, maxFxVol, FxVol);
+            float musicLevel = Mathf.Lerp(minMusicVol, maxMusicVol, musicVol);
+            float fxLevel = Mathf.Lerp(minFxVol, maxFxVol, FxVol);
 
-            if (fwd > minMusicVol)
+            if (musicLevel > minMusicVol)
             {
-                mixer.SetFloat("MusicVol", fwd);
+                mixer.SetFloat("MusicVol", musicLevel);
             }
             else
             {
                 mixer.SetFloat("MusicVol", -80);
             }
 
-            if (strafe > minFxVol)
+            if (fxLevel > minFxVol)
             {
-                mixer.SetFloat("FxVol", strafe);
+                mixer.SetFloat("FxVol", fxLevel);
             }
             else
             {
@@ -64,14 +64,14 @@ namespace Lorlara
             PlayerPrefs.SetFloat(fxVolName, FxVol);
         }
 
-        public void UpdateMusic(Slider value)
+        public void UpdateMusic(Slider slider)
         {
-            musicVol = value.value;
+            musicVol = slider.value;
         }
 
-        public void UpdateFx(Slider value)
+        public void UpdateFx(Slider slider)
         {
-            FxVol = value.value;
+            FxVol = slider.value;
         }
     }
 }
