@@ -11,17 +11,17 @@ public class PlayWhileOnScreen : MonoBehaviour
     [SerializeField]
     float delay;
 
-    AudioSource a;
+    AudioSource source;
 
     void Awake()
     {
-        a = GetComponent<AudioSource>();
-        a.clip = clips[Random.Range(0, clips.Length)];
+        source = GetComponent<AudioSource>();
+        source.clip = clips[Random.Range(0, clips.Length)];
     }
 
     void OnBecameInvisible()
     {
-        a.Stop();
+        source.Stop();
     }
 
     void OnBecameVisible()
@@ -39,7 +39,7 @@ public class PlayWhileOnScreen : MonoBehaviour
 
         if (GetComponent<Renderer>().isVisible)
         {
-            a.Play();
+            source.Play();
         }
     }
 }
