@@ -14,9 +14,9 @@ namespace Lorlara
             {
                 statistics = new StatObject();
             }
-            foreach (var x in statistics.intStats)
+            foreach (var stat in statistics.intStats)
             {
-                Debug.Log(x.Key + "   " + x.Value);
+                Debug.Log(stat.Key + "   " + stat.Value);
             }
 
         }
