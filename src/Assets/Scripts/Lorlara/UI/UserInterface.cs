@@ -629,12 +629,12 @@ namespace Lorlara.UI
             coinWindowPulse = StartCoroutine(LoadCurrencyLoop(time, newScaleFactor, fromCoins, toCoins, fromColour, toColour, coinsWindow, coins, Currency.Coins));
         }
 
-        public void LoadButtons(float time, float newScaleFactor, int fromCoins, int toCoins, Color fromColour, Color toColour)
+        public void LoadButtons(float time, float newScaleFactor, int fromButtons, int toButtons, Color fromColour, Color toColour)
         {
             if (!buttonsWindow) { return; }
             if (buttonWindowPulse != null) { StopCoroutine(buttonWindowPulse); }
 
-            buttonWindowPulse = StartCoroutine(LoadCurrencyLoop(time, newScaleFactor, fromCoins, toCoins, fromColour, toColour, buttonsWindow, buttons, Currency.Buttons));
+            buttonWindowPulse = StartCoroutine(LoadCurrencyLoop(time, newScaleFactor, fromButtons, toButtons, fromColour, toColour, buttonsWindow, buttons, Currency.Buttons));
         }
 
         private Coroutine coinWindowPulse;
