@@ -450,10 +450,10 @@ namespace Lorlara
             Button coinButton = null;
             Button buttonButton = null;
 
-            Text coinCostButton = null;
-            Text buttonCostButton = null;
+            Text coinCostText = null;
+            Text buttonCostText = null;
 
-            Text countButton = null;
+            Text countText = null;
             Text message = null;
 
 
@@ -463,41 +463,41 @@ namespace Lorlara
                     coinButton = woolCoin;
                     buttonButton = woolButton;
 
-                    coinCostButton = woolCoinCost;
-                    buttonCostButton = woolButtonCost;
+                    coinCostText = woolCoinCost;
+                    buttonCostText = woolButtonCost;
                     message = woolMessage;
 
-                    countButton = woolCount;
+                    countText = woolCount;
                     break;
                 case WoolType.FineWool:
                     coinButton = fineCoin;
                     buttonButton = fineButton;
 
-                    coinCostButton = fineCoinCost;
-                    buttonCostButton = fineButtonCost;
+                    coinCostText = fineCoinCost;
+                    buttonCostText = fineButtonCost;
                     message = fineMessage;
 
-                    countButton = fineCount;
+                    countText = fineCount;
                     break;
                 case WoolType.SuperFineWool:
                     coinButton = superFineCoin;
                     buttonButton = superFineButton;
 
-                    coinCostButton = superFineCoinCost;
-                    buttonCostButton = superFineButtonCost;
+                    coinCostText = superFineCoinCost;
+                    buttonCostText = superFineButtonCost;
                     message = superFineMessage;
 
-                    countButton = superFineCount;
+                    countText = superFineCount;
                     break;
                 case WoolType.Silk:
                     coinButton = silkCoin;
                     buttonButton = silkButton;
 
-                    coinCostButton = silkCoinCost;
-                    buttonCostButton = silkButtonCost;
+                    coinCostText = silkCoinCost;
+                    buttonCostText = silkButtonCost;
                     message = silkMessage;
 
-                    countButton = silkCount;
+                    countText = silkCount;
                     break;
                 default:
                     break;
@@ -508,7 +508,7 @@ namespace Lorlara
                 message.gameObject.SetActive(false);
             }
 
-            countButton.text = count > 0  ? prevCount.ToString() + " > " + count.ToString() : "MAX";
+            countText.text = count > 0  ? prevCount.ToString() + " > " + count.ToString() : "MAX";
 
             coinButton.onClick.RemoveAllListeners();
             coinButton.onClick.AddListener(() =>
@@ -516,7 +516,7 @@ namespace Lorlara
                 UpgradeWoolStore(type, Currency.Coins, coinCost);
             });
 
-            coinCostButton.text = NumberDisplay.GetDisplay(coinCost, true);
+            coinCostText.text = NumberDisplay.GetDisplay(coinCost, true);
 
             coinButton.interactable = GameManager.Instance.HasCoins(coinCost) && unlocked;
 
