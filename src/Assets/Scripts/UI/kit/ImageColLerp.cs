@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class ImageColLerp : MonoBehaviour
 {
-    Image text;
+    Image image;
 
     public Color lerpColor = Color.white;
     public Color lerpColor2 = new Color(0.9f, 0.1f, 0.2f, 1);
@@ -11,7 +11,7 @@ public class ImageColLerp : MonoBehaviour
 
     private void Awake()
     {
-        text = GetComponent<Image>();
+        image = GetComponent<Image>();
     }
 
     // Update is called once per frame
@@ -19,6 +19,6 @@ public class ImageColLerp : MonoBehaviour
     {
         Color lerpedColor = Color.Lerp(lerpColor2, lerpColor, Mathf.PingPong(Time.time / time, 1));
 
-        text.color = lerpedColor;
+        image.color = lerpedColor;
     }
 }
