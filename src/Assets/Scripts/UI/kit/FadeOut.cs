@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class FadeOutOnPress : MonoBehaviour
 {
     Image img;
-    Coroutine c;
+    Coroutine fadeRoutine;
 
     [SerializeField] Color fadeOutColor;
     Color originalColor;
@@ -20,10 +20,10 @@ public class FadeOutOnPress : MonoBehaviour
 
     public void FadeOut ()
     {
-        if(c != null)
-        Lorlara.GameManager.Instance.StopCoroutine(c);
+        if(fadeRoutine != null)
+        Lorlara.GameManager.Instance.StopCoroutine(fadeRoutine);
 
-        c = Lorlara.GameManager.Instance.StartCoroutine(Fade(fadeTime));
+        fadeRoutine = Lorlara.GameManager.Instance.StartCoroutine(Fade(fadeTime));
     }
 
     IEnumerator Fade (float fadeTime)
