@@ -162,11 +162,11 @@ namespace Lorlara
 
 					for (int i = 0; i < allDesigns.Length; i++)
 					{
-						ActiveDesign design2 = allDesigns[i];
+						ActiveDesign soldDesign = allDesigns[i];
 						totalStock++;
-						totalCoins += design2.Design.GetSellingPriceWithBonuses(true);
+						totalCoins += soldDesign.Design.GetSellingPriceWithBonuses(true);
 
-						design2.Sold();
+						soldDesign.Sold();
 						display.UpdateSprites();
 					}
 				}
