@@ -244,15 +244,15 @@ namespace Lorlara
 				Debug.LogError("Range doesn't exist with id " + id);
 				return 0;
 			}
-			int ranges = 0;
+			int unlockedDesigns = 0;
 			foreach (Design design in designRanges[id].Designs)
 			{
 				if (design.Unlocked)
 				{
-					ranges++;
+					unlockedDesigns++;
 				}
 			}
-			return ranges;
+			return unlockedDesigns;
 		}
 
 		/// <summary>
