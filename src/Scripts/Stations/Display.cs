@@ -104,10 +104,10 @@ namespace Lorlara {
                 GO.transform.localPosition = Vector3.zero;
                 GO.transform.localScale = new Vector3(designScaleFactor,
                     designScaleFactor, designScaleFactor);
-                Vector3 desiredTransform = minStackOffset;
-                desiredTransform.x = Random.Range(minStackOffset.x, maxStackOffset.x);
-                desiredTransform.y = Random.Range(minStackOffset.y, maxStackOffset.y);
-                GO.transform.localPosition += desiredTransform * i;
+                Vector3 desiredOffset = minStackOffset;
+                desiredOffset.x = Random.Range(minStackOffset.x, maxStackOffset.x);
+                desiredOffset.y = Random.Range(minStackOffset.y, maxStackOffset.y);
+                GO.transform.localPosition += desiredOffset * i;
                 Vector3 desiredRotation = Vector3.zero;
                 desiredRotation.z = Random.Range(minRotation, maxRotation);
                 GO.transform.Rotate(GO.transform.InverseTransformDirection(desiredRotation));
@@ -117,8 +117,8 @@ namespace Lorlara {
             }
         }
 
-        public void SetStackSize(int sizeIncrease) {
-            unlockedStackSize = sizeIncrease;
+        public void SetStackSize(int stackSize) {
+            unlockedStackSize = stackSize;
         }
 
 
