@@ -31,12 +31,12 @@ namespace Lorlara
             PlaySound(FxClips.Click);
         }
 
-        public void PlayProgressWork(int a, int t)
+        public void PlayProgressWork(int currentTaps, int neededTaps)
         {
-            float audioA = a;
-            float audioT = t;
+            float current = currentTaps;
+            float needed = neededTaps;
 
-            float pitch = Mathf.Lerp(minPitch, maxPitch, audioA / audioT);
+            float pitch = Mathf.Lerp(minPitch, maxPitch, current / needed);
 
             PlaySound(FxClips.ProgressWork, 0, 1, pitch);
         }
@@ -158,12 +158,12 @@ namespace Lorlara
 
         void AddFxToPool()
         {
-            GameObject t = Instantiate(fxPoolPrefab);
-            t.transform.parent = transform;
-            AudioSource tSource = t.GetComponent<AudioSource>();
-            tSource.enabled = false;
+            GameObject fxObject = Instantiate(fxPoolPrefab);
+            fxObject.transform.parent = transform;
+            AudioSource fxSource = fxObject.GetComponent<AudioSource>();
+            fxSource.enabled = false;
 
-            unUsedFx.Add(tSource);
+            unUsedFx.Add(fxSource);
         }
 
         IEnumerator PlayFx(AudioClip clip, WaitForSeconds waitForClipLength, float volume = 0, float pitch = 1)
