@@ -17,17 +17,17 @@ public class NewMusicManager : MonoBehaviour
         PlayNextClip();
     }
 
-    int i;
+    int clipIndex;
     void PlayNextClip()
     {
         audioSource.Stop();
-        audioSource.clip = musicClips[i];
+        audioSource.clip = musicClips[clipIndex];
         audioSource.Play();
-        Invoke("PlayNextClip", musicClips[i].length);
-        i++;
-        if (i >= musicClips.Length)
+        Invoke("PlayNextClip", musicClips[clipIndex].length);
+        clipIndex++;
+        if (clipIndex >= musicClips.Length)
         {
-            i = 0;
+            clipIndex = 0;
         }
     }
 }
