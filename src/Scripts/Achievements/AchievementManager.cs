@@ -78,10 +78,10 @@ namespace Lorlara
 
         private void CreateCard(Transform parent, Achievement data)
         {
-            GameObject temp = Instantiate(cardTemplate);
-            temp.transform.SetParent(parent);
-            temp.transform.localScale = new Vector3(1f, 1f, 1f);
-            activeCards.Add(temp.GetComponent<AchievementCardEditor>());
+            GameObject card = Instantiate(cardTemplate);
+            card.transform.SetParent(parent);
+            card.transform.localScale = new Vector3(1f, 1f, 1f);
+            activeCards.Add(card.GetComponent<AchievementCardEditor>());
             UpdateCard(activeCards.Count - 1);
         }
 
@@ -93,9 +93,9 @@ namespace Lorlara
             }
             for (int i = activeCards.Count - 1; count > 0; i--, count--)
             {
-                AchievementCardEditor temp = activeCards[i];
-                activeCards.Remove(temp);
-                Destroy(temp.gameObject);
+                AchievementCardEditor card = activeCards[i];
+                activeCards.Remove(card);
+                Destroy(card.gameObject);
             }
         }
 
